@@ -1,0 +1,6 @@
+public class PopupScrollHeader : PopupScrollItem
+{
+    public PopupScrollHeader(string label, Icons.IconTypes? iconType = null) : base(label, iconType)
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class StartRoundSelectLettersVisuals : MonoBehaviour
+{
+    public StartRoundSelectLettersManager manager;
+
+    void Awake()
+    {
+    }
+}

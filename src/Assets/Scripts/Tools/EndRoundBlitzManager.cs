@@ -1,0 +1,8 @@
+using I2.Loc;
+using LetrzBackend;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class EndRoundBlitzManager : IEndRoundGameModeManager
+{
+}
