@@ -1,7 +1,6 @@
 using UnityEngine;
 using I2.Loc;
 using UnityEngine.UI;
-using SocialPlus;
 using GarraliaAudioManager;
 using System.Collections.Generic;
 using UnityEngine.Analytics;

@@ -93,7 +93,7 @@ public class RoundResultsVisuals : WinResultsVisuals
 
         foreach (BackendMatchRoundPlayerData.WordData wd in round.GetDataOfPlayer(match.OtherPlayer).PlayedWords)
         {
-            otherTopWords.text += HighLightLetters(wd.Word, round.GetDataOfPlayer(match.MyPlayer).Letters) + "\n";
+            otherTopWords.text += HighLightLetters(wd.Word, round.GetDataOfPlayer(match.OtherPlayer).Letters) + "\n";
         }
         otherTopWords.text = otherTopWords.text.Trim('\n', '\r');
 

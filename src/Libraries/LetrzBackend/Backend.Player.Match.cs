@@ -377,7 +377,7 @@ namespace LetrzBackend
 								errorHandler = null;
 								tempHandler( userError );
 							}
-						}, setIfNotExists:true);
+						}, retrieveFromCache:true);
 					}
 				}
 			}, (PlayFabError error) => {

@@ -20,6 +20,7 @@ public class SplashScreenManager : MonoBehaviour
     void Awake()
     {
         Application.targetFrameRate = 30;
+        PlayerPrefs.SetInt("GAMERUNS", PlayerPrefs.GetInt("GAMERUNS", 0) + 1);
         SplashScreenVisuals.onFinished += OnFinished;
 
         StartCoroutine(CodeGoesHere());

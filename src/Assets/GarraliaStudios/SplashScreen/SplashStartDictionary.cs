@@ -15,14 +15,14 @@ public class SplashStartDictionary : MonoBehaviour
                 languageCode = languageCode.Substring(0, 2);
                 switch (languageCode)
                 {
-                    case "nl": languageID = (int)BackendDictionaryLanguages.Nederlands; break;
+                    case "nl": languageID = (int)BackendDictionaryLanguages.Dutch; break;
                     case "en": languageID = (int)BackendDictionaryLanguages.English; break;
                     default: languageID = (int)BackendDictionaryLanguages.English; break;
                 }
             }
             catch
             {
-                languageID = (int)BackendDictionaryLanguages.Nederlands;
+                languageID = (int)BackendDictionaryLanguages.Dutch;
             }
         }
 

@@ -3,7 +3,6 @@ using GarraliaAudioManager;
 using System;
 using UnityEngine;
 using UnityEngine.Analytics;
-using UnityEngine.SocialPlatforms;
 using System.Collections.Generic;
 
 public class WordManager : MonoBehaviour

@@ -8,7 +8,6 @@ using LetrzBackend;
 using Rnd = UnityEngine.Random;
 
 using I2.Loc;
-using Doozy.Engine.UI;
 
 public class StartRoundManager : MonoBehaviour
 {
@@ -403,7 +402,11 @@ public class StartRoundManager : MonoBehaviour
 
 			this.visuals.UpdateSelectedBooster(booster.type);
 
-			return this.UpdateCurrencyAmount(booster.cost);
+			if (this.UpdateCurrencyAmount(booster.cost))
+				return true;
+
+			this.activeBoosters--;
+			return false;
 		}
 		else
 		{

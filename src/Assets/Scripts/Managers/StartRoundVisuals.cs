@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using I2.Loc;
 using LetrzBackend;
-using Doozy.Engine.UI;
-using AnimationContainer = Doozy.Engine.UI.Animation.AnimationContainer;
 
 public class StartRoundVisuals : MonoBehaviour 
 {

@@ -27,7 +27,7 @@ public class WordDictionaryCountLetter : MonoBehaviour
       file_.WriteLine("LetterAmount:");
     }
 
-    Keyboard.Letter[] keyboardLetters = ((Keyboard.Letter[])keyboard.layouts[0].letters.Clone());
+    Keyboard.Letter[] keyboardLetters = System.Array.ConvertAll(keyboard.layouts[0].letters, l => new Keyboard.Letter { letter = l.letter });
 
     foreach(var keyboardLetter in keyboardLetters)
     {

@@ -44,6 +44,7 @@ public class GameManager : MonoBehaviour
 	private float prevWordTime;
 	private float longestWordPause;
 	private float lastWordPause;
+	private Coroutine finalSecondsMusic;
 
 	int multiplier = 1;
 
@@ -211,7 +212,7 @@ public class GameManager : MonoBehaviour
 				{
 					finalSeconds = true;
 					clockVisuals.StartFinalSeconds();
-					StartCoroutine(PlayMusicAfterWait());
+					finalSecondsMusic = StartCoroutine(PlayMusicAfterWait());
 				}
 			}
 			else
@@ -220,6 +221,8 @@ public class GameManager : MonoBehaviour
 				{
 					finalSeconds = false;
 					clockVisuals.StopFinalSeconds();
+					StopCoroutine(finalSecondsMusic);
+					GarraliaAudioManager.AudioManager.FadeOutTrack("INTRO", 0.5f, 0);
 				}
 			}
 

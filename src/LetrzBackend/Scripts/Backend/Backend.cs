@@ -346,7 +346,7 @@ namespace LetrzBackend
                 return true;
             }
 
-            switch (err.ErrorCode)
+            switch ((PlayFabErrorCode)err.ErrorCode)
             {
                 case PlayFabErrorCode.InvalidParams:
                 case PlayFabErrorCode.AccountNotFound:
@@ -526,7 +526,7 @@ namespace LetrzBackend
                             {
                                 // Save new token
                                 SaveLoginCredentials(BackendPlayer.LoginTypes.Facebook, newAccessToken);
-                            });
+                            }, null);
 
                             if (successHandler != null)
                             {
@@ -637,7 +637,7 @@ namespace LetrzBackend
             },
             (err) =>
             {
-                if (err.ErrorCode != PlayFabErrorCode.PlayerNotFound)
+                if (err.ErrorCode != (int)PlayFabErrorCode.PlayerNotFound)
                 {
                     // Allow and continue
                     if (successHandler != null)
@@ -1168,7 +1168,7 @@ namespace LetrzBackend
                         onUserLoaded();
                     }, (err) =>
                     {
-                        if (skipUsersWithErrors || err.ErrorCode == PlayFabErrorCode.AccountNotFound)
+                        if (skipUsersWithErrors || err.ErrorCode == (int)PlayFabErrorCode.AccountNotFound)
                         {
                             onUserLoaded();
                         }

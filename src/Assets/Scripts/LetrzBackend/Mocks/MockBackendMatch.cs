@@ -1,5 +1,6 @@
 using System;
 using LetrzBackend;
+using static LetrzBackend.Backend;
 using UnityEngine;
 
 namespace LetrzBackend.Mock

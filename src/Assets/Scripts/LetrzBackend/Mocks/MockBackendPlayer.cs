@@ -2,8 +2,7 @@ using System;
 using UnityEngine;
 using PlayFab.ClientModels;
 using LetrzBackend;
-using UnityEngine.Purchasing;
-using UnityEngine.Purchasing.Extension;
+using static LetrzBackend.Backend;
 
 namespace LetrzBackend.Mock
 {

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.Analytics;
 using I2.Loc;
 using LetrzBackend;
-using LetrzBackend.Primitives;
 using PlayFab;
 
 public class FriendsMenuManager : MonoBehaviour
@@ -230,7 +229,7 @@ public class FriendsMenuManager : MonoBehaviour
 		}
 		else
 		{
-			FacebookUtility.AskForLinkAccount(AddNewFriendViaFacebook);
+			FacebookUtility.AskForLinkAccount(AddNewFriendViaFacebook, null);
 		}
 	}
 

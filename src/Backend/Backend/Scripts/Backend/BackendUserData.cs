@@ -30,7 +30,7 @@ namespace LetrzBackend {
 		public UserAccountInfo PlayFabAccountInfo;
 
 		public BackendUserData()
-			: this(null) { }
+			: this((string)null) { }
 
 		public BackendUserData(string id) {
 			this.ID = id;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using LetrzBackend;
-using LetrzBackend.Backend.GameSettings;
+using static LetrzBackend.Backend.GameSettings;
 
 public class BlitzGameManager : MonoBehaviour
 {

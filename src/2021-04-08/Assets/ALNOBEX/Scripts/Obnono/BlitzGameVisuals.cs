@@ -51,6 +51,8 @@ public class BlitzGameVisuals : MonoBehaviour
 
     private void HandleBlitzLevelUpdated(int value)
     {
+        progressBar.TargetProgress += 1.0f - previousProgress;
+        previousProgress = 0.0f;
         levelUpSeconds.ShowLevelUp(manager.LevelUpSeconds);
     }
 }

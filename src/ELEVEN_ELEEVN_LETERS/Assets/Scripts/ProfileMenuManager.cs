@@ -1,0 +1,89 @@
+using UnityEngine;
+using UnityEngine.UI;
+using I2.Loc;
+using LetrzBackend;
+
+public class ProfileMenuManager : MonoBehaviour
+{
+    public event System.Action OnClosed;
+
+    public InputField displayNameInput;
+    public AvatarController avatar;
+
+    /// avatar chosen in this panel, -1 keeps the current one
+    private int selectedAvatar = -1;
+
+    public void OpenPanel()
+    {
+        gameObject.SetActive(true);
+        HeaderManager.UpdateSettings(new HeaderSettings(LocalizationManager.GetTranslation("ProfileMenu/Header")));
+        HeaderManager.OnBack -= ClosePanel;
+        HeaderManager.OnBack += ClosePanel;
+
+        selectedAvatar = -1;
+        displayNameInput.text = BackendPlayer.Instance.DisplayName;
+        avatar.UserData = BackendPlayer.Instance;
+    }
+
+    void OnDestroy()
+    {
+        HeaderManager.OnBack -= ClosePanel;
+    }
+
+    public bool ClosePanel()
+    {
+        HeaderManager.OnBack -= ClosePanel;
+        gameObject.SetActive(false);
+        if (OnClosed != null) OnClosed();
+        return true;
+    }
+
+    #region Interactions
+    public void ButtonSelectAvatar(int avatarIndex)
+    {
+        selectedAvatar = avatarIndex;
+    }
+
+    /// saves the display name and the chosen avatar
+    public void ButtonSave()
+    {
+        GarraliaAudioManager.AudioManager.PlayClip(AudioListenerDontDestroy.buttonClickSFX);
+        PopupManager.instance.CreateLoadingPopup();
+
+        BackendPlayer.Instance.UpdateUserData(new BackendPlayer.UpdateUserDataParameters()
+        {
+            DisplayName = displayNameInput.text.Trim(),
+            Avatar = selectedAvatar
+        }, () =>
+        {
+            PopupManager.instance.DestroyLoadingPopup();
+            ClosePanel();
+        }, (err) =>
+        {
+            PopupManager.instance.DestroyLoadingPopup();
+
+            string title, message;
+            err.GetLocalizedMessage("ProfileMenu/Save/Errors/", out title, out message);
+            PopupManager.instance.CreateStandardPopup(title, message, PopupManager.PopupStyle.horizontalButtons, LocalizationManager.GetTranslation("Buttons/Continue"));
+        });
+    }
+
+    public void ButtonAddEmail()
+    {
+        GarraliaAudioManager.AudioManager.PlayClip(AudioListenerDontDestroy.buttonClickSFX);
+        EmailUtility.AddUsernameEmailToProfile(null, null);
+    }
+
+    /// links Facebook, or unlinks it when linked
+    public void ButtonFacebook()
+    {
+        GarraliaAudioManager.AudioManager.PlayClip(AudioListenerDontDestroy.buttonClickSFX);
+        System.Action updateAvatar = () => avatar.UserData = BackendPlayer.Instance;
+
+        if (BackendPlayer.Instance.IsLinkedToFacebook)
+            FacebookUtility.AskForUnlinkAccount(updateAvatar, null);
+        else
+            FacebookUtility.AskForLinkAccount(updateAvatar, null);
+    }
+    #endregion
+}
