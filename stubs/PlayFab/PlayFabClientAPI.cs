@@ -217,28 +217,28 @@ namespace PlayFab
 
 		// Login and registration
 
-		public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, false, r =>
 			{
 				Required(r.CustomId, "CustomId");
 				return LoginWith(a => a.CustomId == r.CustomId, a => a.CustomId = r.CustomId, r.CreateAccount, r.InfoRequestParameters);
 			});
 
-		public static void LoginWithFacebook(LoginWithFacebookRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void LoginWithFacebook(LoginWithFacebookRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, false, r =>
 			{
 				string id = FacebookId(r.AccessToken);
 				return LoginWith(a => a.FacebookId == id, a => a.FacebookId = id, r.CreateAccount, r.InfoRequestParameters);
 			});
 
-		public static void LoginWithGoogleAccount(LoginWithGoogleAccountRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void LoginWithGoogleAccount(LoginWithGoogleAccountRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, false, r =>
 			{
 				string id = GoogleId(r.ServerAuthCode);
 				return LoginWith(a => a.GoogleId == id, a => a.GoogleId = id, r.CreateAccount, r.InfoRequestParameters);
 			});
 
-		public static void LoginWithEmailAddress(LoginWithEmailAddressRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void LoginWithEmailAddress(LoginWithEmailAddressRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, false, r =>
 			{
 				Required(r.Email, "Email");
@@ -248,12 +248,12 @@ namespace PlayFab
 				return Login(account, false, r.InfoRequestParameters);
 			});
 
-		public static void RegisterPlayFabUser(RegisterPlayFabUserRequest request, Action<RegisterPlayFabUserResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void RegisterPlayFabUser(RegisterPlayFabUserRequest request, Action<RegisterPlayFabUserResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, false, r =>
 			{
 				if (r.RequireBothUsernameAndEmail != false) Required(r.Username, "Username");
 				if (r.Email == null && r.Username == null) Fail(PlayFabErrorCode.InvalidParams, "Email or Username is required");
-				if (r.Email != null) CheckEmail(r.Email);
+				if (r.Email != null || r.RequireBothUsernameAndEmail != false) CheckEmail(r.Email);
 				if (r.Username != null) CheckUsername(r.Username);
 				CheckPassword(r.Password);
 				var account = PlayFabTitle.CreateAccount();
@@ -264,28 +264,28 @@ namespace PlayFab
 
 		// Accounts
 
-		public static void GetPlayerCombinedInfo(GetPlayerCombinedInfoRequest request, Action<GetPlayerCombinedInfoResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void GetPlayerCombinedInfo(GetPlayerCombinedInfoRequest request, Action<GetPlayerCombinedInfoResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r =>
 			{
 				var account = Account(r.PlayFabId);
 				return new GetPlayerCombinedInfoResult { PlayFabId = account.PlayFabId, InfoResultPayload = PlayFabTitle.Payload(account, r.InfoRequestParameters ?? new GetPlayerCombinedInfoRequestParams(), account == Me) };
 			});
 
-		public static void GetPlayFabIDsFromFacebookIDs(GetPlayFabIDsFromFacebookIDsRequest request, Action<GetPlayFabIDsFromFacebookIDsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void GetPlayFabIDsFromFacebookIDs(GetPlayFabIDsFromFacebookIDsRequest request, Action<GetPlayFabIDsFromFacebookIDsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r => new GetPlayFabIDsFromFacebookIDsResult
 			{
 				Data = (r.FacebookIDs ?? new List<string>()).Select(id => PlayFabTitle.Accounts.Find(a => a.FacebookId == id)).Where(a => a != null)
 					.Select(a => new FacebookPlayFabIdPair { FacebookId = a.FacebookId, PlayFabId = a.PlayFabId }).ToList()
 			});
 
-		public static void GetPlayFabIDsFromGoogleIDs(GetPlayFabIDsFromGoogleIDsRequest request, Action<GetPlayFabIDsFromGoogleIDsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void GetPlayFabIDsFromGoogleIDs(GetPlayFabIDsFromGoogleIDsRequest request, Action<GetPlayFabIDsFromGoogleIDsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r => new GetPlayFabIDsFromGoogleIDsResult
 			{
 				Data = (r.GoogleIDs ?? new List<string>()).Select(id => PlayFabTitle.Accounts.Find(a => a.GoogleId == id)).Where(a => a != null)
 					.Select(a => new GooglePlayFabIdPair { GoogleId = a.GoogleId, PlayFabId = a.PlayFabId }).ToList()
 			});
 
-		public static void UpdateUserTitleDisplayName(UpdateUserTitleDisplayNameRequest request, Action<UpdateUserTitleDisplayNameResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void UpdateUserTitleDisplayName(UpdateUserTitleDisplayNameRequest request, Action<UpdateUserTitleDisplayNameResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r =>
 			{
 				if (r.DisplayName == null || r.DisplayName.Length < 3 || r.DisplayName.Length > 25) Fail(PlayFabErrorCode.InvalidParams, "DisplayName must be 3 to 25 characters");
@@ -294,7 +294,7 @@ namespace PlayFab
 				return new UpdateUserTitleDisplayNameResult { DisplayName = r.DisplayName };
 			});
 
-		public static void AddUsernamePassword(AddUsernamePasswordRequest request, Action<AddUsernamePasswordResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void AddUsernamePassword(AddUsernamePasswordRequest request, Action<AddUsernamePasswordResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r =>
 			{
 				CheckUsername(Required(r.Username, "Username"));
@@ -304,14 +304,14 @@ namespace PlayFab
 				return new AddUsernamePasswordResult { Username = r.Username };
 			});
 
-		public static void LinkCustomID(LinkCustomIDRequest request, Action<LinkCustomIDResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void LinkCustomID(LinkCustomIDRequest request, Action<LinkCustomIDResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r =>
 			{
 				Link(Required(r.CustomId, "CustomId"), a => a.CustomId, (a, v) => a.CustomId = v, r.ForceLink);
 				return new LinkCustomIDResult();
 			});
 
-		public static void UnlinkCustomID(UnlinkCustomIDRequest request, Action<UnlinkCustomIDResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void UnlinkCustomID(UnlinkCustomIDRequest request, Action<UnlinkCustomIDResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r =>
 			{
 				if (r.CustomId != null && r.CustomId != Me.CustomId) Fail(PlayFabErrorCode.AccountNotLinked, "This custom id is not linked to this player");
@@ -319,42 +319,42 @@ namespace PlayFab
 				return new UnlinkCustomIDResult();
 			});
 
-		public static void LinkFacebookAccount(LinkFacebookAccountRequest request, Action<LinkFacebookAccountResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void LinkFacebookAccount(LinkFacebookAccountRequest request, Action<LinkFacebookAccountResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r =>
 			{
 				Link(FacebookId(r.AccessToken), a => a.FacebookId, (a, v) => a.FacebookId = v, r.ForceLink);
 				return new LinkFacebookAccountResult();
 			});
 
-		public static void UnlinkFacebookAccount(UnlinkFacebookAccountRequest request, Action<UnlinkFacebookAccountResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void UnlinkFacebookAccount(UnlinkFacebookAccountRequest request, Action<UnlinkFacebookAccountResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r =>
 			{
 				Unlink(a => a.FacebookId, (a, v) => a.FacebookId = v);
 				return new UnlinkFacebookAccountResult();
 			});
 
-		public static void LinkGoogleAccount(LinkGoogleAccountRequest request, Action<LinkGoogleAccountResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void LinkGoogleAccount(LinkGoogleAccountRequest request, Action<LinkGoogleAccountResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r =>
 			{
 				Link(GoogleId(r.ServerAuthCode), a => a.GoogleId, (a, v) => a.GoogleId = v, r.ForceLink);
 				return new LinkGoogleAccountResult();
 			});
 
-		public static void UnlinkGoogleAccount(UnlinkGoogleAccountRequest request, Action<UnlinkGoogleAccountResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void UnlinkGoogleAccount(UnlinkGoogleAccountRequest request, Action<UnlinkGoogleAccountResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r =>
 			{
 				Unlink(a => a.GoogleId, (a, v) => a.GoogleId = v);
 				return new UnlinkGoogleAccountResult();
 			});
 
-		public static void AndroidDevicePushNotificationRegistration(AndroidDevicePushNotificationRegistrationRequest request, Action<AndroidDevicePushNotificationRegistrationResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void AndroidDevicePushNotificationRegistration(AndroidDevicePushNotificationRegistrationRequest request, Action<AndroidDevicePushNotificationRegistrationResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r =>
 			{
 				Me.PushToken = Required(r.DeviceToken, "DeviceToken");
 				return new AndroidDevicePushNotificationRegistrationResult();
 			});
 
-		public static void RegisterForIOSPushNotification(RegisterForIOSPushNotificationRequest request, Action<RegisterForIOSPushNotificationResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void RegisterForIOSPushNotification(RegisterForIOSPushNotificationRequest request, Action<RegisterForIOSPushNotificationResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r =>
 			{
 				Me.PushToken = Required(r.DeviceToken, "DeviceToken");
@@ -363,7 +363,7 @@ namespace PlayFab
 
 		// Data
 
-		public static void UpdateUserData(UpdateUserDataRequest request, Action<UpdateUserDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void UpdateUserData(UpdateUserDataRequest request, Action<UpdateUserDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r =>
 			{
 				foreach (var pair in r.Data ?? new Dictionary<string, string>())
@@ -375,20 +375,20 @@ namespace PlayFab
 				return new UpdateUserDataResult();
 			});
 
-		public static void GetUserReadOnlyData(GetUserDataRequest request, Action<GetUserDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void GetUserReadOnlyData(GetUserDataRequest request, Action<GetUserDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r =>
 			{
 				var account = Account(r.PlayFabId);
 				return new GetUserDataResult { Data = PlayFabTitle.Records(account.ReadOnlyData, account == Me, r.Keys) };
 			});
 
-		public static void GetTitleData(GetTitleDataRequest request, Action<GetTitleDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void GetTitleData(GetTitleDataRequest request, Action<GetTitleDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r => new GetTitleDataResult
 			{
 				Data = PlayFabTitle.TitleData.Where(d => r.Keys == null || r.Keys.Contains(d.Key)).ToDictionary(d => d.Key, d => d.Value)
 			});
 
-		public static void GetSharedGroupData(GetSharedGroupDataRequest request, Action<GetSharedGroupDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void GetSharedGroupData(GetSharedGroupDataRequest request, Action<GetSharedGroupDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r =>
 			{
 				Dictionary<string, SharedGroupDataRecord> group;
@@ -400,21 +400,21 @@ namespace PlayFab
 				};
 			});
 
-		public static void GetTime(GetTimeRequest request, Action<GetTimeResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void GetTime(GetTimeRequest request, Action<GetTimeResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r => new GetTimeResult { Time = PlayFabTitle.Now });
 
-		public static void ExecuteCloudScript(ExecuteCloudScriptRequest request, Action<ExecuteCloudScriptResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void ExecuteCloudScript(ExecuteCloudScriptRequest request, Action<ExecuteCloudScriptResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r => PlayFabCloudScript.Execute(Me, r.FunctionName, r.FunctionParameter));
 
 		// Economy
 
-		public static void GetUserInventory(GetUserInventoryRequest request, Action<GetUserInventoryResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void GetUserInventory(GetUserInventoryRequest request, Action<GetUserInventoryResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r => new GetUserInventoryResult
 			{
 				Inventory = PlayFabTitle.Inventory(Me), VirtualCurrency = new Dictionary<string, int> { { "CN", Me.Coins } }
 			});
 
-		public static void GetCatalogItems(GetCatalogItemsRequest request, Action<GetCatalogItemsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void GetCatalogItems(GetCatalogItemsRequest request, Action<GetCatalogItemsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r => new GetCatalogItemsResult
 			{
 				Catalog = PlayFabSimpleJson.DeserializeObject<List<CatalogItem>>(PlayFabSimpleJson.SerializeObject(PlayFabTitle.Catalog))
@@ -432,14 +432,14 @@ namespace PlayFab
 			PlayFabTitle.Grant(Me, item);
 		}
 
-		public static void ValidateGooglePlayPurchase(ValidateGooglePlayPurchaseRequest request, Action<ValidateGooglePlayPurchaseResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void ValidateGooglePlayPurchase(ValidateGooglePlayPurchaseRequest request, Action<ValidateGooglePlayPurchaseResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r =>
 			{
 				ValidateReceipt(r.ReceiptJson);
 				return new ValidateGooglePlayPurchaseResult();
 			});
 
-		public static void ValidateIOSReceipt(ValidateIOSReceiptRequest request, Action<ValidateIOSReceiptResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void ValidateIOSReceipt(ValidateIOSReceiptRequest request, Action<ValidateIOSReceiptResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r =>
 			{
 				ValidateReceipt(r.ReceiptData);
@@ -448,7 +448,7 @@ namespace PlayFab
 
 		// Friends
 
-		public static void GetFriendsList(GetFriendsListRequest request, Action<GetFriendsListResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void GetFriendsList(GetFriendsListRequest request, Action<GetFriendsListResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r => new GetFriendsListResult
 			{
 				Friends = Me.Friends.Select(PlayFabTitle.FindAccount).Where(a => a != null).Select(a => new FriendInfo
@@ -458,7 +458,7 @@ namespace PlayFab
 				}).ToList()
 			});
 
-		public static void AddFriend(AddFriendRequest request, Action<AddFriendResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void AddFriend(AddFriendRequest request, Action<AddFriendResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r =>
 			{
 				var given = new[] { r.FriendPlayFabId, r.FriendUsername, r.FriendEmail, r.FriendTitleDisplayName };
@@ -475,7 +475,7 @@ namespace PlayFab
 				return new AddFriendResult { Created = true };
 			});
 
-		public static void RemoveFriend(RemoveFriendRequest request, Action<RemoveFriendResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+		public static void RemoveFriend(RemoveFriendRequest request, Action<RemoveFriendResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r =>
 			{
 				Me.Friends.Remove(Required(r.FriendPlayFabId, "FriendPlayFabId"));

@@ -54,8 +54,11 @@ namespace UnityEngine
 			return done();
 		}
 
+		// A frame also lasts a millisecond of wall time, as a player's frame lasts some: game code that times
+		// itself with a Stopwatch (the scene switch's tile animation) then needs a bounded number of frames.
 		static void Frame()
 		{
+			System.Threading.Thread.Sleep(1);
 			EnsureInitialized();
 			Time.Advance(FrameStep);
 			Input.BeginFrame();

@@ -1,0 +1,16 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+// The start: Unity loads the first scene and runs frames; the game's own components do the rest.
+public static class Program
+{
+    public static void Main()
+    {
+        Scenes.Hook();
+        SceneManager.LoadScene("Splash");
+        EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 20000);
+        EngineHost.RunFrames(150);
+        Console.WriteLine("Scene: " + SceneManager.GetActiveScene().name);
+    }
+}

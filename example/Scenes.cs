@@ -1,0 +1,55 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+// The game's scenes are not in this repository: this is Unity's part of loading one. Each scene's objects are
+// created as the scene holds them, with the references between them that the scene would set.
+public static partial class Scenes
+{
+    // Unity builds a scene's objects when it loads: the host does the same on each load.
+    public static void Hook()
+    {
+        SceneManager.sceneLoaded += (scene, mode) => Create(scene.name);
+    }
+
+    public static void Create(string name)
+    {
+        switch (name)
+        {
+            case "Splash": Splash(); break;
+            case "Login": Login(); break;
+            case "MainMenu": MainMenu(); break;
+            case "StartRound": StartRound(); break;
+            case "GameRound": GameRound(); break;
+            case "EndRound": EndRound(); break;
+        }
+    }
+
+    static partial void Login();
+    static partial void MainMenu();
+    static partial void StartRound();
+    static partial void GameRound();
+    static partial void EndRound();
+
+    // The first scene: the managers that live on across scenes, then the splash screen.
+    static void Splash()
+    {
+        GameObject sceneSwitch = new GameObject("SceneSwitch");
+        SceneSwitchVisuals switchVisuals = sceneSwitch.AddComponent<SceneSwitchVisuals>();
+        switchVisuals.tileOriginal = new GameObject("Tile").AddComponent<SceneSwitchTile>();
+        switchVisuals.tileOriginal.transform.SetParent(sceneSwitch.transform);
+        sceneSwitch.AddComponent<SceneSwitchManager>().visuals = switchVisuals;
+
+        new GameObject("PopupManager").AddComponent<PopupManager>();
+
+        AudioListenerDontDestroy listener = new GameObject("AudioListener").AddComponent<AudioListenerDontDestroy>();
+        listener.buttonClick = Resources.Load<AudioClip>("ButtonClick");
+        new GameObject("BackButton").AddComponent<BackButton>();
+
+        GameObject splash = new GameObject("Splash");
+        SplashScreenVisuals visuals = splash.AddComponent<SplashScreenVisuals>();
+        visuals.carousel = new[] { new SplashScreenVisuals.Carousel { image = Resources.Load<Sprite>("SplashLogo"), duration = 1f } };
+        visuals.tweenSpeed = 0.5f;
+        splash.AddComponent<SplashScreenManager>();
+        splash.AddComponent<SplashStartDictionary>();
+    }
+}
