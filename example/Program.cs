@@ -12,5 +12,9 @@ public static class Program
         EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 20000);
         EngineHost.RunFrames(150);
         Console.WriteLine("Scene: " + SceneManager.GetActiveScene().name);
+        MainMenuListItem[] matches = UnityEngine.Object.FindObjectsOfType<MainMenuListItem>();
+        Console.WriteLine("Matches: " + matches.Length);
+        foreach (MainMenuListItem match in matches)
+            Console.WriteLine("  " + match.content.text + " (" + match.languageText.text + "): " + match.rightText.text);
     }
 }

@@ -18,6 +18,7 @@ public static partial class Scenes
             case "Splash": Splash(); break;
             case "Login": Login(); break;
             case "MainMenu": MainMenu(); break;
+            case "CreateMatch": CreateMatch(); break;
             case "StartRound": StartRound(); break;
             case "GameRound": GameRound(); break;
             case "EndRound": EndRound(); break;
@@ -26,6 +27,7 @@ public static partial class Scenes
 
     static partial void Login();
     static partial void MainMenu();
+    static partial void CreateMatch();
     static partial void StartRound();
     static partial void GameRound();
     static partial void EndRound();

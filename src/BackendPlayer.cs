@@ -965,7 +965,7 @@ namespace LetrzBackend
                         BackendPushNotificationBuildData buildData = new BackendPushNotificationBuildData();
                         buildData.Match = newMatch;
 
-                        BackendPushNotifications.SendNotification(BackendPushNotificationTypes.MatchCreatedRandomly, buildData, newMatch.OtherPlayer, PlayFabSimpleJson.SerializeObject(customData));
+                        Backend.Instance.GetUserData(newMatch.OtherPlayer.ID, otherPlayer => BackendPushNotifications.SendNotification(BackendPushNotificationTypes.MatchCreatedRandomly, buildData, otherPlayer, PlayFabSimpleJson.SerializeObject(customData)));
                     }
 
                 }

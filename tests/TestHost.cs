@@ -15,12 +15,18 @@ public static class TestHost
         FacebookHost.Reset();
         LocalizationManager.CurrentLanguage = "English";
         Scenes.Hook();
+        // The game's cache of players' profiles lives as long as the process: each test starts without it.
+        ((System.Collections.IDictionary)typeof(LetrzBackend.BackendUserData).GetField("userDataCache",
+            System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
     }
 
-    // Runs frames until the scene is active and its switch animation has ended.
+    // Runs frames until the scene is active and its switch has ended (tiles hidden, the switch coroutine done).
     public static bool RunToScene(string name)
     {
-        return EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == name
-            && SceneSwitchManager.instance != null && !SceneSwitchManager.instance.visuals.waitForMe, 20000);
+        bool reached = EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == name
+            && SceneSwitchManager.instance != null && !SceneSwitchManager.instance.visuals.waitForMe
+            && !SceneSwitchManager.instance.visuals.parent.gameObject.activeSelf, 20000);
+        EngineHost.RunFrames(2);
+        return reached;
     }
 }

@@ -192,9 +192,11 @@ namespace PlayFab
 			ids.Sort();
 			var players = new JsonObject();
 			foreach (var id in ids) players[id] = Obj("m", 0, "r", 0, "rw", 0, "mw", 0);
+			string groupId = ids[0] + "_" + ids[1] + "_" + mode; // named as BackendMatchViewer finds it: both players' ids, the game mode
+			if (PlayFabTitle.SharedGroups.ContainsKey(groupId)) groupId += "_" + language + "_" + PlayFabTitle.NextNumber();
 			var match = new Match
 			{
-				Id = "match-" + PlayFabTitle.NextNumber(), Ids = ids,
+				Id = groupId, Ids = ids,
 				M = Obj("a", true, "r", (int)Setting("MatchSettings", "firstToRounds", 3), "t", mode, "m", creation, "l", language,
 					"pt", ids.IndexOf(me.PlayFabId), "ps", players, "cr", NewRound())
 			};

@@ -19,6 +19,7 @@ namespace UnityEngine
 		public static List<string> GUILabels => GUIHost.Labels;
 		public static void PressKey(KeyCode key) => Input.queued.Add(key);
 		public static void ClickGUI(string caption) => GUIHost.Click(caption);
+		public static void ClickGUI(string caption, int occurrence) => GUIHost.Click(caption, occurrence);
 		public static void TypeGUI(int fieldIndex, string text) => GUIHost.Type(fieldIndex, text);
 
 		internal static readonly List<GameObject> gameObjects = new List<GameObject>();

@@ -36,7 +36,8 @@ namespace UnityEngine
 		public static bool Button(string text, params GUILayoutOption[] options)
 		{
 			GUIHost.Labels.Add(text);
-			bool clicked = GUIHost.clicks.Remove(text);
+			int drawn = GUIHost.drawn[text] = GUIHost.drawn.GetValueOrDefault(text) + 1;
+			bool clicked = GUIHost.clicks.Remove(text) || GUIHost.nthClicks.Remove((text, drawn - 1));
 			return clicked && GUI.enabled;
 		}
 
@@ -53,6 +54,8 @@ namespace UnityEngine
 	internal static class GUIHost
 	{
 		internal static readonly List<string> clicks = new List<string>();
+		internal static readonly List<(string, int)> nthClicks = new List<(string, int)>();
+		internal static readonly Dictionary<string, int> drawn = new Dictionary<string, int>();
 		internal static readonly Dictionary<int, string> typed = new Dictionary<int, string>();
 		internal static int fieldCount;
 
@@ -61,11 +64,14 @@ namespace UnityEngine
 		// The next Button drawn with this caption is clicked (a disabled one takes the click and ignores it).
 		public static void Click(string caption) { clicks.Add(caption); }
 
+		// The occurrence-th (from 0) Button with this caption in a pass is clicked, for screens that repeat a caption.
+		public static void Click(string caption, int occurrence) { nthClicks.Add((caption, occurrence)); }
+
 		// The fieldIndex-th TextField drawn in a pass returns text, once.
 		public static void Type(int fieldIndex, string text) { typed[fieldIndex] = text; }
 
-		public static void BeginPass() { Labels.Clear(); fieldCount = 0; GUI.enabled = true; }
+		public static void BeginPass() { Labels.Clear(); drawn.Clear(); fieldCount = 0; GUI.enabled = true; }
 
-		public static void Reset() { clicks.Clear(); typed.Clear(); BeginPass(); }
+		public static void Reset() { clicks.Clear(); nthClicks.Clear(); typed.Clear(); BeginPass(); }
 	}
 }

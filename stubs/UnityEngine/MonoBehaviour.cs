@@ -71,7 +71,7 @@ namespace UnityEngine
 						return;
 					}
 					IEnumerator top = stack.Peek();
-					if (!top.MoveNext()) { stack.Pop(); continue; }
+					if (!top.MoveNext()) { if (!done) stack.Pop(); continue; }
 					object y = top.Current;
 					if (y is IEnumerator nested) { stack.Push(nested); continue; }
 					waitFor = y;

@@ -156,8 +156,8 @@ public static class WordDictionaryData
 		{
             LetrzScrambler.Key key = scrambler.GetKey(word);
 
-            string l1 = scrambler.Scramble(key, letter1).Remove(letter1.Length);
-            string l2 = scrambler.Scramble(key, letter2).Remove(letter2.Length);
+            string l1 = scrambler.Scramble(key, letter1);
+            string l2 = scrambler.Scramble(key, letter2);
 
 			if(WordContainsLetters(word, l1, l2))
 			{

@@ -37,7 +37,7 @@ namespace LetrzBackend
 
         public static bool IsSupported(this BackendDictionaryLanguages abbr)
         {
-            return IsSupported(ToShortString(abbr));
+            return Enum.IsDefined(typeof(BackendDictionaryLanguages), abbr) && IsSupported(ToShortString(abbr));
         }
 
         public static bool IsSupported(string abbr)

@@ -379,7 +379,7 @@ namespace LetrzBackend
             }
 
             string cachedAnonymous = GetLoginCredentials(BackendPlayer.LoginTypes.Anonymous);
-            if (string.IsNullOrEmpty(cachedAnonymous))
+            if (string.IsNullOrEmpty(cachedAnonymous) && !CheckLoginCredentials(BackendPlayer.LoginTypes.EmailAddress) && !CheckLoginCredentials(BackendPlayer.LoginTypes.Facebook))
             {
                 if (Debug.isDebugBuild)
                 {
@@ -691,7 +691,7 @@ namespace LetrzBackend
 
             PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest()
             {
-                CustomId = GetCustomID(customId),
+                CustomId = customId = GetCustomID(customId),
                 CreateAccount = createAccount,
                 InfoRequestParameters = GetLoginInfoRequestParams()
             }, success, error, null);

@@ -199,6 +199,7 @@ namespace LetrzBackend.Utils
     {
       if (logginIn)
       {
+        onErr(new BackendError("LoginInProgress", "Still logging in, try again"));
         return;
       }
       if (!Backend.Instance.LoggedIn)

@@ -52,6 +52,9 @@ namespace LetrzBackend.Mock
 			this.Friends = this.MockFriends;
 		}
 
+		// The mock data is the Inspector's: switching Player (BackendMatchTester) must not dispose the shared match
+		public override void Dispose() { }
+
 		// -------------------------------------------------------------------------------------
 		public override void UpdateUserData(UpdateUserDataParameters parameters, BackendDelegate successHandler = null, ErrorDelegate errorHandler = null)
 		{

@@ -137,6 +137,7 @@ namespace LetrzBackend {
 			other.iOSPushEnabled = this.iOSPushEnabled;
 			other.AndroidPushEnabled = this.AndroidPushEnabled;
 			other.LoadedDate = this.LoadedDate;
+			other.PlayFabAccountInfo = this.PlayFabAccountInfo;
 		}
 
 		protected void UpdateField(ref int field, UserDataRecord data) {
