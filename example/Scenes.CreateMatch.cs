@@ -10,26 +10,6 @@ public static partial class Scenes
 	{
 		GameObject scene = new GameObject("CreateMatch");
 		scene.SetActive(false);
-		GameObject Child(GameObject parent, string name)
-		{
-			GameObject g = new GameObject(name);
-			g.AddComponent<RectTransform>();
-			g.transform.SetParent(parent.transform, false);
-			return g;
-		}
-		void ButtonIn(GameObject parent, string name, UnityEngine.Events.UnityAction onClick)
-		{
-			Child(parent, name).AddComponent<Button>().onClick.AddListener(onClick);
-		}
-		AvatarController Avatar(GameObject parent, string name)
-		{
-			GameObject g = Child(parent, name);
-			AvatarVisuals av = g.AddComponent<AvatarVisuals>();
-			AvatarController ac = g.AddComponent<AvatarController>();
-			ac.visuals = av;
-			av.controller = ac;
-			return ac;
-		}
 
 		GameObject header = Child(scene, "Header");
 		header.AddComponent<HeaderManager>().visuals = header.AddComponent<HeaderVisuals>();

@@ -11,39 +11,6 @@ public static partial class Scenes
 	{
 		GameObject scene = new GameObject("EndRound");
 		scene.SetActive(false);
-		GameObject Child(GameObject parent, string name)
-		{
-			GameObject g = new GameObject(name);
-			g.AddComponent<RectTransform>();
-			g.transform.SetParent(parent.transform, false);
-			return g;
-		}
-		void ButtonIn(GameObject parent, string name, UnityEngine.Events.UnityAction onClick)
-		{
-			Child(parent, name).AddComponent<Button>().onClick.AddListener(onClick);
-		}
-		AvatarController Avatar(GameObject parent, string name)
-		{
-			GameObject g = Child(parent, name);
-			AvatarVisuals av = g.AddComponent<AvatarVisuals>();
-			AvatarController ac = g.AddComponent<AvatarController>();
-			ac.visuals = av;
-			av.controller = ac;
-			return ac;
-		}
-		Boosters boosters = Resources.Load<Boosters>("Boosters");
-		BoosterToggle[] BoosterIcons(GameObject parent)
-		{
-			var types = (BackendBoosterTypes[])System.Enum.GetValues(typeof(BackendBoosterTypes));
-			var icons = new BoosterToggle[types.Length];
-			for (int i = 0; i < types.Length; i++)
-			{
-				icons[i] = Child(parent, "Booster-" + types[i]).AddComponent<BoosterToggle>();
-				icons[i].boosters = boosters;
-				icons[i].type = types[i];
-			}
-			return icons;
-		}
 		// a results screen: both players, the headers, the winner's colours, continue and share
 		T Results<T>(ResultsController controller) where T : WinResultsVisuals
 		{

@@ -30,27 +30,6 @@ public static partial class Scenes
 
 		// players' header
 		GameObject header = Child(scene, "Players", 0, 600);
-		AvatarController Avatar(GameObject parent)
-		{
-			GameObject g = Child(parent, "Avatar");
-			AvatarVisuals av = g.AddComponent<AvatarVisuals>();
-			AvatarController ac = g.AddComponent<AvatarController>();
-			ac.visuals = av;
-			av.controller = ac;
-			return ac;
-		}
-		BoosterToggle[] BoosterIcons(GameObject parent)
-		{
-			var types = (BackendBoosterTypes[])System.Enum.GetValues(typeof(BackendBoosterTypes));
-			var icons = new BoosterToggle[types.Length];
-			for (int i = 0; i < types.Length; i++)
-			{
-				icons[i] = Child(parent, "Booster-" + types[i]).AddComponent<BoosterToggle>();
-				icons[i].boosters = boosters;
-				icons[i].type = types[i];
-			}
-			return icons;
-		}
 		PlayersVisuals players = header.AddComponent<PlayersVisuals>();
 		players.myContainer = Child(header, "Me", -300);
 		players.theirContainer = Child(header, "Them", 300);

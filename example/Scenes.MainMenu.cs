@@ -18,19 +18,6 @@ public static partial class Scenes
 			g.SetActive(active);
 			return g;
 		}
-		void ButtonIn(GameObject parent, string name, UnityEngine.Events.UnityAction onClick)
-		{
-			Child(parent, name).AddComponent<Button>().onClick.AddListener(onClick);
-		}
-		AvatarController Avatar(GameObject parent)
-		{
-			GameObject g = Child(parent, "Avatar");
-			AvatarVisuals av = g.AddComponent<AvatarVisuals>();
-			AvatarController ac = g.AddComponent<AvatarController>();
-			ac.visuals = av;
-			av.controller = ac;
-			return ac;
-		}
 
 		GameObject header = Child(scene, "Header");
 		header.AddComponent<HeaderManager>().visuals = header.AddComponent<HeaderVisuals>();

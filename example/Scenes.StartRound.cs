@@ -11,28 +11,6 @@ public static partial class Scenes
 	{
 		GameObject scene = new GameObject("StartRound");
 		scene.SetActive(false);
-		GameObject Child(GameObject parent, string name)
-		{
-			GameObject g = new GameObject(name);
-			g.AddComponent<RectTransform>();
-			g.transform.SetParent(parent.transform, false);
-			return g;
-		}
-		Button ButtonIn(GameObject parent, string name, UnityEngine.Events.UnityAction onClick)
-		{
-			Button b = Child(parent, name).AddComponent<Button>();
-			b.onClick.AddListener(onClick);
-			return b;
-		}
-		AvatarController Avatar(GameObject parent, string name)
-		{
-			GameObject g = Child(parent, name);
-			AvatarVisuals av = g.AddComponent<AvatarVisuals>();
-			AvatarController ac = g.AddComponent<AvatarController>();
-			ac.visuals = av;
-			av.controller = ac;
-			return ac;
-		}
 
 		GameObject header = Child(scene, "Header");
 		header.AddComponent<HeaderManager>().visuals = header.AddComponent<HeaderVisuals>();

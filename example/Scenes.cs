@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
 // The game's scenes are not in this repository: this is Unity's part of loading one. Each scene's objects are
@@ -32,8 +33,8 @@ public static partial class Scenes
     static partial void GameRound();
     static partial void EndRound();
 
-    // The first scene: the managers that live on across scenes, then the splash screen.
-    static void Splash()
+    // The Splash scene's managers that live on across scenes (DontDestroyOnLoad): scene switch, popups, audio, back key.
+    public static void Managers()
     {
         GameObject sceneSwitch = new GameObject("SceneSwitch");
         SceneSwitchVisuals switchVisuals = sceneSwitch.AddComponent<SceneSwitchVisuals>();
@@ -46,6 +47,12 @@ public static partial class Scenes
         AudioListenerDontDestroy listener = new GameObject("AudioListener").AddComponent<AudioListenerDontDestroy>();
         listener.buttonClick = Resources.Load<AudioClip>("ButtonClick");
         new GameObject("BackButton").AddComponent<BackButton>();
+    }
+
+    // The first scene: the managers that live on across scenes, then the splash screen.
+    static void Splash()
+    {
+        Managers();
 
         GameObject splash = new GameObject("Splash");
         SplashScreenVisuals visuals = splash.AddComponent<SplashScreenVisuals>();
@@ -53,5 +60,44 @@ public static partial class Scenes
         visuals.tweenSpeed = 0.5f;
         splash.AddComponent<SplashScreenManager>();
         splash.AddComponent<SplashStartDictionary>();
+    }
+
+    // The parts the scenes share: a UI child object, a button wired to a handler, a player's avatar, booster icons.
+    static GameObject Child(GameObject parent, string name)
+    {
+        GameObject g = new GameObject(name);
+        g.AddComponent<RectTransform>();
+        g.transform.SetParent(parent.transform, false);
+        return g;
+    }
+
+    static Button ButtonIn(GameObject parent, string name, UnityEngine.Events.UnityAction onClick)
+    {
+        Button b = Child(parent, name).AddComponent<Button>();
+        b.onClick.AddListener(onClick);
+        return b;
+    }
+
+    static AvatarController Avatar(GameObject parent, string name = "Avatar")
+    {
+        GameObject g = Child(parent, name);
+        AvatarVisuals av = g.AddComponent<AvatarVisuals>();
+        AvatarController ac = g.AddComponent<AvatarController>();
+        ac.visuals = av;
+        av.controller = ac;
+        return ac;
+    }
+
+    static BoosterToggle[] BoosterIcons(GameObject parent)
+    {
+        var types = (LetrzBackend.BackendBoosterTypes[])System.Enum.GetValues(typeof(LetrzBackend.BackendBoosterTypes));
+        var icons = new BoosterToggle[types.Length];
+        for (int i = 0; i < types.Length; i++)
+        {
+            icons[i] = Child(parent, "Booster-" + types[i]).AddComponent<BoosterToggle>();
+            icons[i].boosters = Resources.Load<Boosters>("Boosters");
+            icons[i].type = types[i];
+        }
+        return icons;
     }
 }

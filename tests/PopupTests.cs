@@ -17,13 +17,7 @@ public class PopupTests
 	// The managers the Splash scene holds (example/Scenes.cs), without the splash screen that would log in and switch scenes.
 	static void Managers()
 	{
-		GameObject sceneSwitch = new GameObject("SceneSwitch");
-		SceneSwitchVisuals switchVisuals = sceneSwitch.AddComponent<SceneSwitchVisuals>();
-		switchVisuals.tileOriginal = new GameObject("Tile").AddComponent<SceneSwitchTile>();
-		switchVisuals.tileOriginal.transform.SetParent(sceneSwitch.transform);
-		sceneSwitch.AddComponent<SceneSwitchManager>().visuals = switchVisuals;
-		new GameObject("PopupManager").AddComponent<PopupManager>();
-		new GameObject("BackButton").AddComponent<BackButton>();
+		Scenes.Managers();
 		EngineHost.RunFrames(3);
 	}
 

@@ -10,6 +10,8 @@ public static class TestHost
 {
     public static void Reset()
     {
+        // The word list is static for the whole process: a load still running finishes first, as it would in the game.
+        EngineHost.RunUntil(() => !WordDictionaryData.IsProcessingWordList);
         EngineHost.Reset();
         PlayFabTitle.Reset();
         FacebookHost.Reset();

@@ -3,10 +3,8 @@ using UnityEngine.UI;
 using I2.Loc;
 using LetrzBackend;
 
-public class ProfileMenuManager : MonoBehaviour
+public class ProfileMenuManager : HamburgerPanel
 {
-    public event System.Action OnClosed;
-
     public InputField displayNameInput;
     public AvatarController avatar;
 
@@ -15,27 +13,11 @@ public class ProfileMenuManager : MonoBehaviour
 
     public void OpenPanel()
     {
-        gameObject.SetActive(true);
-        HeaderManager.UpdateSettings(new HeaderSettings(LocalizationManager.GetTranslation("ProfileMenu/Header")));
-        HeaderManager.OnBack -= ClosePanel;
-        HeaderManager.OnBack += ClosePanel;
+        Open("ProfileMenu/Header");
 
         selectedAvatar = -1;
         displayNameInput.text = BackendPlayer.Instance.DisplayName;
         avatar.UserData = BackendPlayer.Instance;
-    }
-
-    void OnDestroy()
-    {
-        HeaderManager.OnBack -= ClosePanel;
-    }
-
-    public bool ClosePanel()
-    {
-        HeaderManager.OnBack -= ClosePanel;
-        gameObject.SetActive(false);
-        if (OnClosed != null) OnClosed();
-        return true;
     }
 
     #region Interactions

@@ -2,29 +2,11 @@ using UnityEngine;
 using I2.Loc;
 using LetrzBackend;
 
-public class SettingsPanelManager : MonoBehaviour
+public class SettingsPanelManager : HamburgerPanel
 {
-    public event System.Action OnClosed;
-
     public void OpenPanel()
     {
-        gameObject.SetActive(true);
-        HeaderManager.UpdateSettings(new HeaderSettings(LocalizationManager.GetTranslation("Hamburger/Settings/Header")));
-        HeaderManager.OnBack -= ClosePanel;
-        HeaderManager.OnBack += ClosePanel;
-    }
-
-    void OnDestroy()
-    {
-        HeaderManager.OnBack -= ClosePanel;
-    }
-
-    public bool ClosePanel()
-    {
-        HeaderManager.OnBack -= ClosePanel;
-        gameObject.SetActive(false);
-        if (OnClosed != null) OnClosed();
-        return true;
+        Open("Hamburger/Settings/Header");
     }
 
     #region Interactions
