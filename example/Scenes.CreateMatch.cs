@@ -11,8 +11,7 @@ public static partial class Scenes
 		GameObject scene = new GameObject("CreateMatch");
 		scene.SetActive(false);
 
-		GameObject header = Child(scene, "Header");
-		header.AddComponent<HeaderManager>().visuals = header.AddComponent<HeaderVisuals>();
+		Header(scene);
 
 		GameObject root = Child(scene, "CreateMatch");
 		CreateMatchManager manager = root.AddComponent<CreateMatchManager>();
@@ -35,8 +34,7 @@ public static partial class Scenes
 		ButtonIn(friendsVisuals.panel, "ButtonAddFriend", friendsMenu.SelectAddNewFriend);
 		ButtonIn(friendsVisuals.panel, "ButtonRandomOpponent", friendsMenu.SelectRandom);
 
-		GameObject item = Child(friends, "FriendItem");
-		item.SetActive(false);
+		GameObject item = Child(friends, "FriendItem", active: false);
 		FriendsMenuItem friendItem = friendsVisuals.friendItemPrefab = item.AddComponent<FriendsMenuItem>();
 		friendItem.avatar = Avatar(item, "Avatar");
 		friendItem.coloredGraphics = new Graphic[] { item.AddComponent<Image>() };

@@ -14,8 +14,7 @@ public static partial class Scenes
 		// a results screen: both players, the headers, the winner's colours, continue and share
 		T Results<T>(ResultsController controller) where T : WinResultsVisuals
 		{
-			controller.visuals = Child(controller.gameObject, "Screen");
-			controller.visuals.SetActive(false);
+			controller.visuals = Child(controller.gameObject, "Screen", active: false);
 			T screen = controller.visuals.AddComponent<T>();
 			screen.controller = controller;
 			screen.avatars = Resources.Load<Avatars>("Avatars");
@@ -31,8 +30,7 @@ public static partial class Scenes
 			return screen;
 		}
 
-		GameObject header = Child(scene, "Header");
-		header.AddComponent<HeaderManager>().visuals = header.AddComponent<HeaderVisuals>();
+		Header(scene);
 
 		GameObject root = Child(scene, "EndRound");
 		EndRoundManager manager = root.AddComponent<EndRoundManager>();
@@ -52,8 +50,7 @@ public static partial class Scenes
 
 		// the singleplayer modes' end screens
 		manager.gameModeManagersContainer = Child(root, "GameModes");
-		GameObject blitz = Child(manager.gameModeManagersContainer, "Blitz");
-		blitz.SetActive(false);
+		GameObject blitz = Child(manager.gameModeManagersContainer, "Blitz", active: false);
 		EndRoundBlitzManager blitzManager = blitz.AddComponent<EndRoundBlitzManager>();
 		blitzManager.gameMode = BackendGameModes.BlitzSingleplayer;
 		EndRoundBlitzVisuals blitzVisuals = blitz.AddComponent<EndRoundBlitzVisuals>();

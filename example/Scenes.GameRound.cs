@@ -1,4 +1,3 @@
-using LetrzBackend;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -12,17 +11,8 @@ public static partial class Scenes
 		GameObject scene = new GameObject("GameRound");
 		scene.SetActive(false);
 		scene.AddComponent<RectTransform>();
-		GameObject Child(GameObject parent, string name, float x = 0, float y = 0)
-		{
-			GameObject g = new GameObject(name);
-			g.AddComponent<RectTransform>();
-			g.transform.SetParent(parent.transform, false);
-			g.transform.localPosition = new Vector3(x, y, 0);
-			return g;
-		}
 		// the prefabs the scene's scripts instantiate (assets, not live scene objects)
-		GameObject prefabs = Child(scene, "Prefabs");
-		prefabs.SetActive(false);
+		GameObject prefabs = Child(scene, "Prefabs", active: false);
 
 		Child(scene, "Main Camera").AddComponent<Camera>();
 		Child(scene, "EventSystem").AddComponent<EventSystem>();

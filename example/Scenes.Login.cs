@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 // The login screen, where the splash sends a player who is not logged in: the login manager and its four buttons.
 public static partial class Scenes
@@ -9,17 +8,10 @@ public static partial class Scenes
 		GameObject scene = new GameObject("Login");
 		scene.SetActive(false);
 		LoginManager manager = scene.AddComponent<LoginManager>();
-		void ButtonIn(string name, UnityEngine.Events.UnityAction onClick)
-		{
-			GameObject g = new GameObject(name);
-			g.AddComponent<RectTransform>();
-			g.transform.SetParent(scene.transform, false);
-			g.AddComponent<Button>().onClick.AddListener(onClick);
-		}
-		ButtonIn("ButtonPlayAsGuest", manager.ButtonPlayAsGuest);
-		ButtonIn("ButtonLoginWithEmail", manager.ButtonLoginWithEmail);
-		ButtonIn("ButtonRegisterWithEmail", manager.ButtonRegisterWithEmail);
-		ButtonIn("ButtonSignUpWithFacebook", manager.ButtonSignUpWithFacebook);
+		ButtonIn(scene, "ButtonPlayAsGuest", manager.ButtonPlayAsGuest);
+		ButtonIn(scene, "ButtonLoginWithEmail", manager.ButtonLoginWithEmail);
+		ButtonIn(scene, "ButtonRegisterWithEmail", manager.ButtonRegisterWithEmail);
+		ButtonIn(scene, "ButtonSignUpWithFacebook", manager.ButtonSignUpWithFacebook);
 		scene.SetActive(true);
 	}
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 // The main menu: the header, the list of matches (released past its anchor it refreshes), the new-match button, the
 // hamburger menu and beside it its profile, settings and text panels, all four closed. Built switched off with its
@@ -10,22 +9,13 @@ public static partial class Scenes
 	{
 		GameObject scene = new GameObject("MainMenu");
 		scene.SetActive(false);
-		GameObject Child(GameObject parent, string name, bool active = true)
-		{
-			GameObject g = new GameObject(name);
-			g.AddComponent<RectTransform>();
-			g.transform.SetParent(parent.transform, false);
-			g.SetActive(active);
-			return g;
-		}
 
-		GameObject header = Child(scene, "Header");
-		header.AddComponent<HeaderManager>().visuals = header.AddComponent<HeaderVisuals>();
+		Header(scene);
 
 		GameObject list = Child(scene, "Matches");
 		list.AddComponent<ReleaseScrollList>();
 		MainMenuListVisuals listVisuals = list.AddComponent<MainMenuListVisuals>();
-		GameObject item = Child(list, "MatchItem", false);
+		GameObject item = Child(list, "MatchItem", active: false);
 		listVisuals.itemPrefab = item.AddComponent<MainMenuListItem>();
 		listVisuals.itemPrefab.avatar = Avatar(item);
 
@@ -35,7 +25,7 @@ public static partial class Scenes
 		manager.pullDownAnchorTransform.sizeDelta = new Vector2(0, 100);
 		ButtonIn(menu, "ButtonStartMatch", manager.ButtonStartMatch);
 
-		GameObject hamburger = Child(scene, "HamburgerMenu", false);
+		GameObject hamburger = Child(scene, "HamburgerMenu", active: false);
 		HamburgerMenuManager hamburgerManager = manager.hamburgerPanel = hamburger.AddComponent<HamburgerMenuManager>();
 		hamburgerManager.visuals = hamburger.AddComponent<HamburgerMenuVisuals>();
 		hamburgerManager.visuals.avatar = Avatar(hamburger);
@@ -47,7 +37,7 @@ public static partial class Scenes
 		ButtonIn(hamburger, "ButtonConditions", hamburgerManager.ButtonConditions);
 		ButtonIn(hamburger, "ButtonRules", hamburgerManager.ButtonRules);
 
-		GameObject profilePanel = Child(scene, "ProfilePanel", false);
+		GameObject profilePanel = Child(scene, "ProfilePanel", active: false);
 		ProfileMenuManager profile = hamburgerManager.profile = profilePanel.AddComponent<ProfileMenuManager>();
 		profile.avatar = Avatar(profilePanel);
 		for (int i = 0; i < Resources.Load<Avatars>("Avatars").sprites.Length; i++)
@@ -59,11 +49,11 @@ public static partial class Scenes
 		ButtonIn(profilePanel, "ButtonAddEmail", profile.ButtonAddEmail);
 		ButtonIn(profilePanel, "ButtonFacebook", profile.ButtonFacebook);
 
-		GameObject settingsPanel = Child(scene, "SettingsPanel", false);
+		GameObject settingsPanel = Child(scene, "SettingsPanel", active: false);
 		hamburgerManager.settings = settingsPanel.AddComponent<SettingsPanelManager>();
 		ButtonIn(settingsPanel, "ButtonLogout", hamburgerManager.settings.ButtonLogout);
 
-		hamburgerManager.text = Child(scene, "TextPanel", false).AddComponent<TextPanelManager>();
+		hamburgerManager.text = Child(scene, "TextPanel", active: false).AddComponent<TextPanelManager>();
 
 		scene.SetActive(true);
 	}

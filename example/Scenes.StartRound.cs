@@ -12,8 +12,7 @@ public static partial class Scenes
 		GameObject scene = new GameObject("StartRound");
 		scene.SetActive(false);
 
-		GameObject header = Child(scene, "Header");
-		header.AddComponent<HeaderManager>().visuals = header.AddComponent<HeaderVisuals>();
+		Header(scene);
 
 		GameObject root = Child(scene, "StartRound");
 		StartRoundManager manager = root.AddComponent<StartRoundManager>();
@@ -27,16 +26,9 @@ public static partial class Scenes
 
 		// the boosters panel: one toggle a booster, and the buttons that start or cancel the turn
 		manager.boostersPanel = Child(root, "BoostersPanel");
-		Boosters boosters = Resources.Load<Boosters>("Boosters");
-		var types = (BackendBoosterTypes[])System.Enum.GetValues(typeof(BackendBoosterTypes));
-		manager.boosters = new BoosterToggle[types.Length];
-		for (int i = 0; i < types.Length; i++)
-		{
-			BoosterToggle toggle = manager.boosters[i] = Child(manager.boostersPanel, "Booster-" + types[i]).AddComponent<BoosterToggle>();
-			toggle.boosters = boosters;
-			toggle.type = types[i];
+		manager.boosters = BoosterIcons(manager.boostersPanel);
+		foreach (BoosterToggle toggle in manager.boosters)
 			toggle.gameObject.AddComponent<Button>().onClick.AddListener(toggle.Button_ToggleState);
-		}
 		ButtonIn(manager.boostersPanel, "StartButton", visuals.Button_StartTurn);
 		ButtonIn(root, "CancelButton", visuals.Button_CancelTurn);
 

@@ -62,12 +62,15 @@ public static partial class Scenes
         splash.AddComponent<SplashStartDictionary>();
     }
 
-    // The parts the scenes share: a UI child object, a button wired to a handler, a player's avatar, booster icons.
-    static GameObject Child(GameObject parent, string name)
+    // The parts the scenes share: a UI child object (at a place, or switched off), a button wired to a handler, the
+    // header, a player's avatar, booster icons.
+    static GameObject Child(GameObject parent, string name, float x = 0, float y = 0, bool active = true)
     {
         GameObject g = new GameObject(name);
         g.AddComponent<RectTransform>();
         g.transform.SetParent(parent.transform, false);
+        g.transform.localPosition = new Vector3(x, y, 0);
+        g.SetActive(active);
         return g;
     }
 
@@ -76,6 +79,12 @@ public static partial class Scenes
         Button b = Child(parent, name).AddComponent<Button>();
         b.onClick.AddListener(onClick);
         return b;
+    }
+
+    static void Header(GameObject scene)
+    {
+        GameObject header = Child(scene, "Header");
+        header.AddComponent<HeaderManager>().visuals = header.AddComponent<HeaderVisuals>();
     }
 
     static AvatarController Avatar(GameObject parent, string name = "Avatar")

@@ -1,10 +1,9 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity; a sign-in service, not rebuilt): one local stand-in user.
 // Every callback is called directly (synchronously), before the call returns. Graph paths answered: "me?fields=name",
 // "me?fields=friends", "me/permissions" (leading '/' optional); others, or any while logged out, answer an OAuthException error.
-// The access token for user id X is "fbtoken-X". AppRequest and ShareLink answer as cancelled.
-// A cancelled login answers Cancelled = true with no Error, as the SDK does.
-// Host API (FacebookHost): Reset() (not initialized, logged out, default user "1000001" "Facebook User", no friends,
-// LoginCancelled false), UserId / UserName, Friends (id, name), LoginCancelled.
+// The access token for user id X is "fbtoken-X". AppRequest and ShareLink answer as cancelled (Cancelled = true, no Error).
+// Host API (FacebookHost): Reset() (not initialized, logged out, default user "1000001" "Facebook User", no friends),
+// UserId / UserName, Friends (id, name).
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -15,13 +14,11 @@ namespace Facebook.Unity
 	{
 		public static string UserId = "1000001", UserName = "Facebook User";
 		public static List<(string Id, string Name)> Friends = new List<(string Id, string Name)>();
-		public static bool LoginCancelled;
 
 		public static void Reset()
 		{
 			UserId = "1000001"; UserName = "Facebook User";
 			Friends = new List<(string Id, string Name)>();
-			LoginCancelled = false;
 			FB.IsInitialized = false;
 			FB.LogOut();
 		}
@@ -34,7 +31,6 @@ namespace Facebook.Unity
 	public class AccessToken
 	{
 		public string TokenString { get; set; }
-		public string UserId { get; set; }
 	}
 
 	public interface IResult
@@ -44,7 +40,7 @@ namespace Facebook.Unity
 		IDictionary<string, object> ResultDictionary { get; }
 		string RawResult { get; }
 	}
-	public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
+	public interface ILoginResult : IResult { }
 	public interface IGraphResult : IResult { }
 	public interface IAccessTokenRefreshResult : IResult { AccessToken AccessToken { get; } }
 	public interface IAppRequestResult : IResult { }
@@ -69,7 +65,7 @@ namespace Facebook.Unity
 
 		public static bool IsInitialized { get; internal set; }
 		public static bool IsLoggedIn { get; private set; }
-		static AccessToken Token { get { return IsLoggedIn ? new AccessToken { TokenString = "fbtoken-" + FacebookHost.UserId, UserId = FacebookHost.UserId } : null; } }
+		static AccessToken Token { get { return IsLoggedIn ? new AccessToken { TokenString = "fbtoken-" + FacebookHost.UserId } : null; } }
 
 		public static void Init(InitDelegate onInitComplete)
 		{
@@ -80,13 +76,11 @@ namespace Facebook.Unity
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
 			if (!IsInitialized) { callback?.Invoke(Result.Fail("Facebook is not initialized")); return; }
-			if (FacebookHost.LoginCancelled) { callback?.Invoke(Result.Cancel()); return; }
 			IsLoggedIn = true;
 			foreach (var p in permissions ?? new string[0])
 				if (!granted.Contains(p)) granted.Add(p);
 			callback?.Invoke(new Result
 			{
-				AccessToken = Token,
 				ResultDictionary = new Dictionary<string, object> { { "user_id", FacebookHost.UserId }, { "access_token", Token.TokenString },
 					{ "granted_permissions", Utilities.ToCommaSeparateList(granted) } },
 			});

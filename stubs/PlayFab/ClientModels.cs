@@ -38,27 +38,27 @@ namespace PlayFab.ClientModels
 
 	public class UserTitleInfo { public string DisplayName; public DateTime Created; }
 	public class UserPrivateAccountInfo { public string Email; }
-	public class UserFacebookInfo { public string FacebookId, FullName; }
+	public class UserFacebookInfo { public string FacebookId; }
 	public class UserGoogleInfo { public string GoogleId; }
 	public class UserCustomIdInfo { public string CustomId; }
 
 	public class UserDataRecord { public string Value; public DateTime LastUpdated; public UserDataPermission? Permission; }
 	public class SharedGroupDataRecord { public string Value, LastUpdatedBy; public DateTime LastUpdated; }
-	public class StatisticValue { public string StatisticName; public int Value; public uint Version; }
+	public class StatisticValue { public string StatisticName; public int Value; }
 	public class ItemInstance { public string ItemId, ItemInstanceId, DisplayName; public DateTime? PurchaseDate; }
 
 	public class CatalogItem
 	{
-		public string ItemId, ItemClass, CatalogVersion, DisplayName, Description, CustomData;
-		public Dictionary<string, uint> VirtualCurrencyPrices, RealCurrencyPrices;
+		public string ItemId, ItemClass, DisplayName, Description;
+		public Dictionary<string, uint> RealCurrencyPrices;
 		public CatalogItemBundleInfo Bundle;
 	}
 
-	public class CatalogItemBundleInfo { public List<string> BundledItems; public Dictionary<string, uint> BundledVirtualCurrencies; }
+	public class CatalogItemBundleInfo { public Dictionary<string, uint> BundledVirtualCurrencies; }
 
 	public class ScriptExecutionError { public string Error, Message, StackTrace; }
-	public class LogStatement { public string Level, Message; public object Data; }
-	public class FriendInfo { public string FriendPlayFabId, Username, TitleDisplayName; public List<string> Tags; public UserFacebookInfo FacebookInfo; }
+	public class LogStatement { public string Level, Message; }
+	public class FriendInfo { public string FriendPlayFabId, Username, TitleDisplayName; public UserFacebookInfo FacebookInfo; }
 	public class FacebookPlayFabIdPair { public string FacebookId, PlayFabId; }
 	public class GooglePlayFabIdPair { public string GoogleId, PlayFabId; }
 
@@ -68,8 +68,8 @@ namespace PlayFab.ClientModels
 	public class LoginWithGoogleAccountRequest { public string ServerAuthCode; public bool? CreateAccount; public GetPlayerCombinedInfoRequestParams InfoRequestParameters; }
 	public class LoginWithEmailAddressRequest { public string Email, Password; public GetPlayerCombinedInfoRequestParams InfoRequestParameters; }
 	public class LoginResult : PlayFabResultCommon { public string PlayFabId, SessionTicket; public bool NewlyCreated; public GetPlayerCombinedInfoResultPayload InfoResultPayload; }
-	public class RegisterPlayFabUserRequest { public string Email, Password, Username, DisplayName; public bool? RequireBothUsernameAndEmail; }
-	public class RegisterPlayFabUserResult : PlayFabResultCommon { public string PlayFabId, Username, SessionTicket; }
+	public class RegisterPlayFabUserRequest { public string Email, Password; public bool? RequireBothUsernameAndEmail; }
+	public class RegisterPlayFabUserResult : PlayFabResultCommon { public string PlayFabId, SessionTicket; }
 
 	// Accounts
 	public class GetPlayerCombinedInfoRequest { public string PlayFabId; public GetPlayerCombinedInfoRequestParams InfoRequestParameters; }
@@ -100,14 +100,14 @@ namespace PlayFab.ClientModels
 	public class RegisterForIOSPushNotificationResult : PlayFabResultCommon { }
 
 	// Data
-	public class UpdateUserDataRequest { public Dictionary<string, string> Data; public List<string> KeysToRemove; public UserDataPermission? Permission; }
-	public class UpdateUserDataResult : PlayFabResultCommon { public uint DataVersion; }
+	public class UpdateUserDataRequest { public Dictionary<string, string> Data; public UserDataPermission? Permission; }
+	public class UpdateUserDataResult : PlayFabResultCommon { }
 	public class GetUserDataRequest { public string PlayFabId; public List<string> Keys; }
 	public class GetUserDataResult : PlayFabResultCommon { public Dictionary<string, UserDataRecord> Data; }
 	public class GetTitleDataRequest { public List<string> Keys; }
 	public class GetTitleDataResult : PlayFabResultCommon { public Dictionary<string, string> Data; }
 	public class GetSharedGroupDataRequest { public string SharedGroupId; public bool? GetMembers; public List<string> Keys; }
-	public class GetSharedGroupDataResult : PlayFabResultCommon { public Dictionary<string, SharedGroupDataRecord> Data; public List<string> Members; }
+	public class GetSharedGroupDataResult : PlayFabResultCommon { public Dictionary<string, SharedGroupDataRecord> Data; }
 	public class GetTimeRequest { }
 	public class GetTimeResult : PlayFabResultCommon { public DateTime Time; }
 	public class ExecuteCloudScriptRequest { public string FunctionName; public object FunctionParameter; }
@@ -122,17 +122,17 @@ namespace PlayFab.ClientModels
 	// Economy
 	public class GetUserInventoryRequest { }
 	public class GetUserInventoryResult : PlayFabResultCommon { public List<ItemInstance> Inventory; public Dictionary<string, int> VirtualCurrency; }
-	public class GetCatalogItemsRequest { public string CatalogVersion; }
+	public class GetCatalogItemsRequest { }
 	public class GetCatalogItemsResult : PlayFabResultCommon { public List<CatalogItem> Catalog; }
-	public class ValidateGooglePlayPurchaseRequest { public string ReceiptJson, Signature, CurrencyCode; public uint? PurchasePrice; }
+	public class ValidateGooglePlayPurchaseRequest { public string ReceiptJson, Signature; }
 	public class ValidateGooglePlayPurchaseResult : PlayFabResultCommon { }
 	public class ValidateIOSReceiptRequest { public string ReceiptData, CurrencyCode; public int PurchasePrice; }
 	public class ValidateIOSReceiptResult : PlayFabResultCommon { }
 
 	// Friends
-	public class GetFriendsListRequest { public bool? IncludeFacebookFriends, IncludeSteamFriends; }
+	public class GetFriendsListRequest { }
 	public class GetFriendsListResult : PlayFabResultCommon { public List<FriendInfo> Friends; }
-	public class AddFriendRequest { public string FriendPlayFabId, FriendUsername, FriendEmail, FriendTitleDisplayName; }
+	public class AddFriendRequest { public string FriendPlayFabId, FriendEmail, FriendTitleDisplayName; }
 	public class AddFriendResult : PlayFabResultCommon { public bool Created; }
 	public class RemoveFriendRequest { public string FriendPlayFabId; }
 	public class RemoveFriendResult : PlayFabResultCommon { }

@@ -457,7 +457,7 @@ namespace PlayFab
 			if (recipient == null) throw new PlayFabException(PlayFabErrorCode.AccountNotFound, "User not found");
 			PlayFabTitle.SentPushNotifications.Add(new PlayFabPushNotification
 			{
-				SenderId = me.PlayFabId, RecipientId = recipient.PlayFabId, Title = S(args, "title"), Body = S(args, "body"), CustomData = S(args, "customData")
+				RecipientId = recipient.PlayFabId, Title = S(args, "title"), Body = S(args, "body"), CustomData = S(args, "customData")
 			});
 			return new JsonObject();
 		}

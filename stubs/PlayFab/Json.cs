@@ -1,6 +1,5 @@
 // Stand-in for PlayFab's PlayFab.Json (the SDK's SimpleJson; PlayFab is a game's server and is not rebuilt): hands on to
 // Newtonsoft.Json and turns what it reads into JsonObject / JsonArray / string / long / double / bool / null, as SimpleJson does.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;

@@ -62,7 +62,7 @@ namespace PlayFab
 	}
 
 	/// <summary>A failed call inside the title; answered as a PlayFabError.</summary>
-	public class PlayFabException : Exception
+	internal class PlayFabException : Exception
 	{
 		public readonly PlayFabErrorCode Code;
 		public PlayFabException(PlayFabErrorCode code, string message) : base(message) { Code = code; }
@@ -106,8 +106,6 @@ namespace PlayFab
 	{
 		static PlayFabAccount Me => PlayFabTitle.Session;
 
-		public static bool IsClientLoggedIn() => Me != null;
-
 		static void Send<TRequest, TResult>(TRequest request, Action<TResult> resultCallback, Action<PlayFabError> errorCallback, object customData, bool needsLogin, Func<TRequest, TResult> handle)
 			where TResult : PlayFabResultCommon
 		{
@@ -141,17 +139,15 @@ namespace PlayFab
 			return value;
 		}
 
-		static string FacebookId(string accessToken)
+		/// <summary>The user id a stand-in token carries after its prefix.</summary>
+		static string TokenId(string token, string prefix, PlayFabErrorCode invalid, string message)
 		{
-			if (accessToken == null || !accessToken.StartsWith("fbtoken-") || accessToken.Length == 8) Fail(PlayFabErrorCode.InvalidFacebookToken, "Invalid Facebook access token");
-			return accessToken.Substring(8);
+			if (token == null || !token.StartsWith(prefix) || token.Length == prefix.Length) Fail(invalid, message);
+			return token.Substring(prefix.Length);
 		}
 
-		static string GoogleId(string serverAuthCode)
-		{
-			if (serverAuthCode == null || !serverAuthCode.StartsWith("googlecode-") || serverAuthCode.Length == 11) Fail(PlayFabErrorCode.InvalidGoogleToken, "Invalid Google server auth code");
-			return serverAuthCode.Substring(11);
-		}
+		static string FacebookId(string accessToken) => TokenId(accessToken, "fbtoken-", PlayFabErrorCode.InvalidFacebookToken, "Invalid Facebook access token");
+		static string GoogleId(string serverAuthCode) => TokenId(serverAuthCode, "googlecode-", PlayFabErrorCode.InvalidGoogleToken, "Invalid Google server auth code");
 
 		static void CheckEmail(string email)
 		{
@@ -251,15 +247,14 @@ namespace PlayFab
 		public static void RegisterPlayFabUser(RegisterPlayFabUserRequest request, Action<RegisterPlayFabUserResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, false, r =>
 			{
-				if (r.RequireBothUsernameAndEmail != false) Required(r.Username, "Username");
-				if (r.Email == null && r.Username == null) Fail(PlayFabErrorCode.InvalidParams, "Email or Username is required");
-				if (r.Email != null || r.RequireBothUsernameAndEmail != false) CheckEmail(r.Email);
-				if (r.Username != null) CheckUsername(r.Username);
+				if (r.RequireBothUsernameAndEmail != false) Fail(PlayFabErrorCode.InvalidParams, "Username is required");
+				if (r.Email == null) Fail(PlayFabErrorCode.InvalidParams, "Email or Username is required");
+				CheckEmail(r.Email);
 				CheckPassword(r.Password);
 				var account = PlayFabTitle.CreateAccount();
-				account.Email = r.Email; account.Username = r.Username; account.Password = r.Password;
+				account.Email = r.Email; account.Password = r.Password;
 				Login(account, true, null);
-				return new RegisterPlayFabUserResult { PlayFabId = account.PlayFabId, Username = account.Username, SessionTicket = account.PlayFabId + "-session" };
+				return new RegisterPlayFabUserResult { PlayFabId = account.PlayFabId, SessionTicket = account.PlayFabId + "-session" };
 			});
 
 		// Accounts
@@ -371,7 +366,6 @@ namespace PlayFab
 					if (pair.Value == null) Me.Data.Remove(pair.Key);
 					else Me.Data[pair.Key] = new UserDataRecord { Value = pair.Value, LastUpdated = PlayFabTitle.Now, Permission = r.Permission ?? UserDataPermission.Private };
 				}
-				foreach (var key in r.KeysToRemove ?? new List<string>()) Me.Data.Remove(key);
 				return new UpdateUserDataResult();
 			});
 
@@ -461,13 +455,11 @@ namespace PlayFab
 		public static void AddFriend(AddFriendRequest request, Action<AddFriendResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 			=> Send(request, resultCallback, errorCallback, customData, true, r =>
 			{
-				var given = new[] { r.FriendPlayFabId, r.FriendUsername, r.FriendEmail, r.FriendTitleDisplayName };
+				var given = new[] { r.FriendPlayFabId, r.FriendEmail, r.FriendTitleDisplayName };
 				if (given.Count(v => !string.IsNullOrEmpty(v)) != 1) Fail(PlayFabErrorCode.InvalidParams, "Exactly one way to find the friend is required");
 				var friend = !string.IsNullOrEmpty(r.FriendPlayFabId) ? PlayFabTitle.FindAccount(r.FriendPlayFabId)
 					: !string.IsNullOrEmpty(r.FriendEmail) ? PlayFabTitle.FindAccountByEmail(r.FriendEmail)
-					: PlayFabTitle.Accounts.Find(a => !string.IsNullOrEmpty(r.FriendUsername)
-						? string.Equals(a.Username, r.FriendUsername, StringComparison.OrdinalIgnoreCase)
-						: string.Equals(a.DisplayName, r.FriendTitleDisplayName, StringComparison.OrdinalIgnoreCase));
+					: PlayFabTitle.Accounts.Find(a => string.Equals(a.DisplayName, r.FriendTitleDisplayName, StringComparison.OrdinalIgnoreCase));
 				if (friend == null) Fail(PlayFabErrorCode.AccountNotFound, "User not found");
 				if (friend == Me) Fail(PlayFabErrorCode.InvalidParams, "A player cannot befriend themselves");
 				if (Me.Friends.Contains(friend.PlayFabId)) Fail(PlayFabErrorCode.UsersAlreadyFriends, "Users are already friends");

@@ -12,7 +12,7 @@
 //   PlayFabTitle.TitleData / SetTitleData(key, value), Catalog, SharedGroups, SingleplayerGames
 //   PlayFabTitle.SentPushNotifications           what CloudScript "sendPushNotification" sent
 //   PlayFabTitle.Letrz1Inventories               Letrz 1 inventories "claimLetrz1Inventory" can claim, keyed "facebook:<id>" / "email:<address>"
-//   PlayFabTitle.Now / AdvanceClock(TimeSpan)    the server clock: a fixed start + frame time + what the host advanced
+//   PlayFabTitle.Now                             the server clock: a fixed start + frame time
 //   PlayFabTitle.ExecuteCloudScriptAs(playFabId, functionName, args)  runs a CloudScript function at once as that player
 using System;
 using System.Collections.Generic;
@@ -37,7 +37,7 @@ namespace PlayFab
 		public List<string> Friends = new List<string>();
 	}
 
-	public class PlayFabPushNotification { public string SenderId, RecipientId, Title, Body, CustomData; }
+	public class PlayFabPushNotification { public string RecipientId, Title, Body, CustomData; }
 
 	public class Letrz1Inventory { public int Coins; public bool Premium, Claimed; }
 
@@ -46,7 +46,6 @@ namespace PlayFab
 		public static readonly List<PlayFabAccount> Accounts = new List<PlayFabAccount>();
 		public static readonly Dictionary<string, string> TitleData = new Dictionary<string, string>();
 		public static List<CatalogItem> Catalog = new List<CatalogItem>();
-		public static int StartingCoins;
 		public static readonly Dictionary<string, Dictionary<string, SharedGroupDataRecord>> SharedGroups = new Dictionary<string, Dictionary<string, SharedGroupDataRecord>>();
 		public static readonly Dictionary<string, JsonObject> SingleplayerGames = new Dictionary<string, JsonObject>();
 		public static readonly List<PlayFabPushNotification> SentPushNotifications = new List<PlayFabPushNotification>();
@@ -54,17 +53,16 @@ namespace PlayFab
 		public static PlayFabAccount Session { get; internal set; }
 
 		static readonly DateTime clockStart = new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-		static TimeSpan clockOffset;
 		static DateTime lastNow;
-		static int counter;
+		static int counter, startingCoins;
 
 		static PlayFabTitle() { Reset(); }
 
 		public static void Reset()
 		{
-			Accounts.Clear(); TitleData.Clear(); Catalog = new List<CatalogItem>(); StartingCoins = 0;
+			Accounts.Clear(); TitleData.Clear(); Catalog = new List<CatalogItem>(); startingCoins = 0;
 			SharedGroups.Clear(); SingleplayerGames.Clear(); SentPushNotifications.Clear(); Letrz1Inventories.Clear();
-			Session = null; clockOffset = TimeSpan.Zero; lastNow = clockStart; counter = 0;
+			Session = null; lastNow = clockStart; counter = 0;
 			PlayFabAnswers.Clear();
 
 			string titleData = ConfigPath("TitleData.json"), catalog = ConfigPath("Catalog.json");
@@ -74,24 +72,22 @@ namespace PlayFab
 			if (File.Exists(catalog))
 			{
 				var json = JObject.Parse(File.ReadAllText(catalog));
-				StartingCoins = (int?)json["StartingCoins"] ?? 0;
+				startingCoins = (int?)json["StartingCoins"] ?? 0;
 				Catalog = json["Catalog"]?.ToObject<List<CatalogItem>>() ?? Catalog;
 			}
 		}
 
 		static string ConfigPath(string file) => Path.Combine(AppContext.BaseDirectory, "PlayFab", file);
 
-		/// <summary>Server time: never the wall clock, it moves with the frame loop and AdvanceClock, never backwards.</summary>
+		/// <summary>Server time: never the wall clock, it moves with the frame loop, never backwards.</summary>
 		public static DateTime Now
 		{
 			get
 			{
-				var now = clockStart + TimeSpan.FromSeconds(UnityEngine.Time.realtimeSinceStartup) + clockOffset;
+				var now = clockStart + TimeSpan.FromSeconds(UnityEngine.Time.realtimeSinceStartup);
 				return lastNow = now > lastNow ? now : lastNow;
 			}
 		}
-
-		public static void AdvanceClock(TimeSpan time) => clockOffset += time;
 
 		public static PlayFabAccount FindAccount(string playFabId) => playFabId == null ? null : Accounts.Find(a => a.PlayFabId == playFabId);
 		public static PlayFabAccount FindAccountByEmail(string email) => email == null ? null : Accounts.Find(a => string.Equals(a.Email, email, StringComparison.OrdinalIgnoreCase));
@@ -101,7 +97,7 @@ namespace PlayFab
 
 		public static PlayFabAccount CreateAccount(string customId = null)
 		{
-			var account = new PlayFabAccount { PlayFabId = (0x4C45545200000000L + NextNumber()).ToString("X16"), CustomId = customId, Created = Now, Coins = StartingCoins };
+			var account = new PlayFabAccount { PlayFabId = (0x4C45545200000000L + NextNumber()).ToString("X16"), CustomId = customId, Created = Now, Coins = startingCoins };
 			Accounts.Add(account);
 			return account;
 		}

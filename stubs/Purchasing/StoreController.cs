@@ -11,7 +11,6 @@ namespace UnityEngine.Purchasing
 
     public class Product
     {
-        public string id;
         public string receipt;
         public string signature;
     }
@@ -25,7 +24,7 @@ namespace UnityEngine.Purchasing
 
         public static void InitiatePurchase(string productId, Action<Product> purchased, Action<Product, PurchaseFailureReason> failed)
         {
-            Product product = new Product { id = productId };
+            Product product = new Product();
             bool paid = nextPaid;
             nextPaid = false;
             Debug.Log("Purchasing: " + productId + (paid ? " paid" : " not paid"));

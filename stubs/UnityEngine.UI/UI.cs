@@ -13,9 +13,7 @@ namespace UnityEngine.UI
 		[field: SerializeField] public virtual Color color { get; set; } = Color.white;
 	}
 
-	public class MaskableGraphic : Graphic { }
-
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		[field: SerializeField] public virtual string text { get; set; } = "";
 		[field: SerializeField] public int fontSize { get; set; } = 14;
@@ -23,14 +21,14 @@ namespace UnityEngine.UI
 		[field: SerializeField] public TextAnchor alignment { get; set; } = TextAnchor.UpperLeft;
 	}
 
-	public class Image : MaskableGraphic
+	public class Image : Graphic
 	{
 		[SerializeField] float m_FillAmount = 1f;
 		[field: SerializeField] public Sprite sprite { get; set; }
 		public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
 	}
 
-	public class RawImage : MaskableGraphic
+	public class RawImage : Graphic
 	{
 		[field: SerializeField] public Texture texture { get; set; }
 	}
@@ -39,14 +37,12 @@ namespace UnityEngine.UI
 	public struct ColorBlock
 	{
 		public Color normalColor, highlightedColor;
-		public static ColorBlock defaultColorBlock => new ColorBlock { normalColor = Color.white, highlightedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f, 1f) };
 	}
 
 	public class Selectable : UIBehaviour
 	{
 		[field: SerializeField] public bool interactable { get; set; } = true;
-		[field: SerializeField] public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
-		public virtual bool IsInteractable() => interactable;
+		[field: SerializeField] public ColorBlock colors { get; set; } = new ColorBlock { normalColor = Color.white, highlightedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f, 1f) };
 	}
 
 	public class Button : Selectable, IPointerClickHandler
@@ -57,24 +53,15 @@ namespace UnityEngine.UI
 
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
-			if (isActiveAndEnabled && IsInteractable())
+			if (isActiveAndEnabled && interactable)
 				onClick.Invoke();
 		}
 	}
 
 	public class InputField : Selectable
 	{
-		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
-		[Serializable] public class SubmitEvent : UnityEvent<string> { }
-
 		[SerializeField] string m_Text = "";
-		[field: SerializeField] public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-		[field: SerializeField] public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-		public string text
-		{
-			get => m_Text;
-			set { value = value ?? ""; if (m_Text == value) return; m_Text = value; onValueChanged.Invoke(value); }
-		}
+		public string text { get => m_Text; set => m_Text = value ?? ""; }
 	}
 
 	public class ScrollRect : UIBehaviour
@@ -84,9 +71,7 @@ namespace UnityEngine.UI
 		[field: SerializeField] public float verticalNormalizedPosition { get; set; } = 1f;
 	}
 
-	public class Shadow : UIBehaviour { }
-
-	public class Outline : Shadow { }
+	public class Outline : UIBehaviour { }
 
 	public class LayoutElement : UIBehaviour
 	{

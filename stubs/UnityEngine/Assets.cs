@@ -1,5 +1,5 @@
 // Stand-in for Unity's assets and plain components (Unity is not rebuilt): ScriptableObject, TextAsset, Sprite, Texture,
-// AudioClip/AudioSource (time advances by the frame loop while playing), AudioListener, Camera, Canvas, CanvasGroup,
+// AudioClip/AudioSource (time advances by the frame loop while playing), Camera, Canvas, CanvasGroup,
 // ParticleSystem, WWW (no network: always answers an error) and AndroidJavaClass (no Android: default values).
 using System;
 using System.Collections.Generic;
@@ -7,17 +7,12 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public class ScriptableObject : Object
-	{
-		public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-		public static ScriptableObject CreateInstance(Type type) => EngineHost.CreateAsset(type, null);
-	}
+	public class ScriptableObject : Object { }
 
 	public class TextAsset : Object
 	{
 		readonly byte[] data;
 		readonly string content;
-		public TextAsset() : this("") { }
 		public TextAsset(string text) { content = text; data = Encoding.UTF8.GetBytes(text); }
 		internal TextAsset(byte[] bytes) { data = bytes; content = new UTF8Encoding(false).GetString(bytes).TrimStart('\uFEFF'); }
 		public string text => content;
@@ -36,21 +31,13 @@ namespace UnityEngine
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 	}
 
-	public class Sprite : Object
-	{
-		public Texture2D texture { get; internal set; }
-		public Rect rect { get; internal set; }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, name = texture?.name ?? "" };
-	}
+	public class Sprite : Object { }
 
 	public class AudioClip : Object
 	{
-		public int samples { get; private set; }
-		public int channels { get; private set; } = 1;
-		public int frequency { get; private set; } = 44100;
-		public float length => frequency == 0 ? 0 : (float)samples / frequency;
+		public float length { get; private set; }
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-			=> new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+			=> new AudioClip { name = name, length = frequency == 0 ? 0 : (float)lengthSamples / frequency };
 	}
 
 	public class AudioSource : Behaviour
@@ -58,21 +45,16 @@ namespace UnityEngine
 		internal static readonly List<AudioSource> playing = new List<AudioSource>();
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
-		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
-		public bool playOnAwake { get; set; } = true;
-		public float time { get; set; }
-		public bool isPlaying { get; private set; }
+		public float time { get; private set; }
+		public bool isPlaying => playing.Contains(this);
 		public void Play()
 		{
 			if (clip == null || !isActiveAndEnabled) return;
-			time = 0; isPlaying = true;
+			time = 0;
 			if (!playing.Contains(this)) playing.Add(this);
 		}
-		public void Stop() { isPlaying = false; time = 0; playing.Remove(this); }
-		public void Pause() { isPlaying = false; }
-		public void UnPause() { if (clip != null && playing.Contains(this)) isPlaying = true; }
+		public void Stop() { time = 0; playing.Remove(this); }
 
 		// Called by the frame loop for every started source.
 		internal static void AdvanceAll(float dt)
@@ -80,18 +62,11 @@ namespace UnityEngine
 			foreach (AudioSource s in playing.ToArray())
 			{
 				if (s.destroyed || !s.isActiveAndEnabled || s.clip == null) { s.Stop(); continue; }
-				if (!s.isPlaying) continue;
-				s.time += dt * s.pitch;
+				s.time += dt;
 				if (s.time < s.clip.length) continue;
 				if (s.loop && s.clip.length > 0) s.time %= s.clip.length; else s.Stop();
 			}
 		}
-	}
-
-	public class AudioListener : Behaviour
-	{
-		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
 	}
 
 	// Screen and world coincide for the stand-in camera.
@@ -106,36 +81,22 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		public bool orthographic { get; set; } = true;
-		public float orthographicSize { get; set; } = 5f;
 		public Vector3 ScreenToWorldPoint(Vector3 position) => position;
 		public Vector3 WorldToScreenPoint(Vector3 position) => position;
 	}
 
-	public class Canvas : Behaviour
-	{
-		public int sortingOrder { get; set; }
-		public bool overrideSorting { get; set; }
-	}
+	public class Canvas : Behaviour { }
 
 	public class CanvasGroup : Behaviour
 	{
 		public float alpha { get; set; } = 1f;
-		public bool interactable { get; set; } = true;
-		public bool blocksRaycasts { get; set; } = true;
-		public bool ignoreParentGroups { get; set; }
 	}
 
 	public class ParticleSystem : Component
 	{
 		float shapeRadius = 1f;
 		public uint randomSeed { get; set; }
-		public bool isPlaying { get; private set; }
 		public ShapeModule shape => new ShapeModule(this);
-		public void Play() => isPlaying = true;
-		public void Stop() => isPlaying = false;
-		public void Clear() { }
-		public void Emit(int count) { }
 
 		// Like Unity's modules: a struct that writes through to its ParticleSystem.
 		public struct ShapeModule
@@ -149,12 +110,8 @@ namespace UnityEngine
 	// There is no network here: every request ends at once with an error.
 	public class WWW : CustomYieldInstruction, IDisposable
 	{
-		public WWW(string url) { this.url = url; }
-		public string url { get; }
+		public WWW(string url) { }
 		public string error => "Cannot connect to destination host (no network in the stand-in)";
-		public bool isDone => true;
-		public string text => "";
-		public byte[] bytes => new byte[0];
 		public Texture2D texture => new Texture2D(8, 8) { name = "WWW texture" };
 		public override bool keepWaiting => false;
 		public void Dispose() { }
@@ -163,8 +120,6 @@ namespace UnityEngine
 	public class AndroidJavaObject : IDisposable
 	{
 		public T GetStatic<T>(string fieldName) => default;
-		public T CallStatic<T>(string methodName, params object[] args) => default;
-		public void CallStatic(string methodName, params object[] args) { }
 		public void Dispose() { }
 	}
 

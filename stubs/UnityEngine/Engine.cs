@@ -9,16 +9,14 @@ namespace UnityEngine
 	{
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
-		public static float unscaledTime { get; internal set; }
-		public static float unscaledDeltaTime { get; internal set; }
 		public static float realtimeSinceStartup { get; internal set; }
 		public static int frameCount { get; internal set; }
-		internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0; frameCount = 0; }
+		internal static void Reset() { time = deltaTime = realtimeSinceStartup = 0; frameCount = 0; }
 		internal static void Advance(float step)
 		{
 			frameCount++;
-			deltaTime = unscaledDeltaTime = step;
-			time += step; unscaledTime += step; realtimeSinceStartup += step;
+			deltaTime = step;
+			time += step; realtimeSinceStartup += step;
 		}
 	}
 
@@ -32,16 +30,10 @@ namespace UnityEngine
 			Console.WriteLine(line);
 		}
 		public static void Log(object message) => Write("Log", message);
-		public static void Log(object message, Object context) => Write("Log", message);
 		public static void LogFormat(string format, params object[] args) => Write("Log", string.Format(format, args));
 		public static void LogWarning(object message) => Write("Warning", message);
-		public static void LogWarning(object message, Object context) => Write("Warning", message);
-		public static void LogWarningFormat(string format, params object[] args) => Write("Warning", string.Format(format, args));
 		public static void LogError(object message) => Write("Error", message);
-		public static void LogError(object message, Object context) => Write("Error", message);
-		public static void LogErrorFormat(string format, params object[] args) => Write("Error", string.Format(format, args));
 		public static void LogException(Exception exception) => Write("Error", exception);
-		public static void LogException(Exception exception, Object context) => Write("Error", exception);
 	}
 
 	public static class PlayerPrefs
@@ -52,30 +44,27 @@ namespace UnityEngine
 		public static void DeleteAll() => values.Clear();
 		public static void Save() { }
 		public static void SetInt(string key, int value) => values[key] = value;
-		public static void SetFloat(string key, float value) => values[key] = value;
 		public static void SetString(string key, string value) => values[key] = value;
 		public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0f) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
-	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum ThreadPriority { BelowNormal = 1, Normal = 2 }
+	public enum TextAnchor { UpperLeft = 0, MiddleLeft = 3, MiddleCenter = 4 }
 
 	public static class Application
 	{
 		public static bool isEditor { get; set; }
-		public static string version { get; set; } = "1.0.0";
+		public static string version => "1.0.0";
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 		public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
-		public static bool isPlaying => true;
 		public static bool runInBackground { get; set; }
 		public static int targetFrameRate { get; set; } = -1;
 		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
 		public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
 		public static void Quit() => Debug.Log("Application.Quit");
-		internal static void Reset() { isEditor = false; version = "1.0.0"; platform = RuntimePlatform.LinuxPlayer; runInBackground = false; targetFrameRate = -1; backgroundLoadingPriority = ThreadPriority.Normal; }
+		internal static void Reset() { isEditor = false; platform = RuntimePlatform.LinuxPlayer; runInBackground = false; targetFrameRate = -1; backgroundLoadingPriority = ThreadPriority.Normal; }
 	}
 
 	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
@@ -85,19 +74,12 @@ namespace UnityEngine
 	{
 		public static int width { get; private set; } = 1080;
 		public static int height { get; private set; } = 1920;
-		public static bool fullScreen { get; set; } = true;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
+		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
 		internal static void Reset() { SetResolution(1080, 1920, true); sleepTimeout = SleepTimeout.SystemSetting; }
 	}
 
-	public enum KeyCode
-	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow, Mouse0 = 323
-	}
+	public enum KeyCode { Escape = 27 }
 
 	// Keys come from EngineHost.PressKey: down during the next frame only.
 	public static class Input
@@ -110,26 +92,23 @@ namespace UnityEngine
 
 	public class MissingReferenceException : Exception
 	{
-		public MissingReferenceException() { }
 		public MissingReferenceException(string message) : base(message) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class PropertyAttribute : Attribute { }
-	public sealed class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-	public sealed class SpaceAttribute : PropertyAttribute { public readonly float height; public SpaceAttribute() { height = 8; } public SpaceAttribute(float height) { this.height = height; } }
-	public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+	public sealed class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
+	public sealed class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
+	public sealed class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
 	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
-	public sealed class ContextMenu : Attribute { public readonly string menuItem; public ContextMenu(string itemName) { menuItem = itemName; } }
+	public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
-	public enum RuntimeInitializeLoadType { AfterSceneLoad = 0, BeforeSceneLoad = 1 }
+	public enum RuntimeInitializeLoadType { BeforeSceneLoad = 1 }
 	// EngineHost calls these static methods once after each Reset, when the engine is first used.
 	[AttributeUsage(AttributeTargets.Method)]
 	public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute
 	{
-		public RuntimeInitializeLoadType loadType { get; }
-		public RuntimeInitializeOnLoadMethodAttribute() { loadType = RuntimeInitializeLoadType.AfterSceneLoad; }
-		public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { this.loadType = loadType; }
+		public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { }
 	}
 }

@@ -86,14 +86,10 @@ namespace UnityEngine
 		static void LoadPendingScene()
 		{
 			string name = SceneManager.pendingScene;
-			LoadSceneMode mode = SceneManager.pendingMode;
 			SceneManager.pendingScene = null;
-			if (mode == LoadSceneMode.Single)
-			{
-				foreach (Transform t in Roots()) if (!t.gameObject.keepOnLoad) DestroyNow(t.gameObject);
-				SceneManager.activeScene = name;
-			}
-			SceneManager.RaiseLoaded(new Scene(name), mode);
+			foreach (Transform t in Roots()) if (!t.gameObject.keepOnLoad) DestroyNow(t.gameObject);
+			SceneManager.activeScene = name;
+			SceneManager.RaiseLoaded(new Scene(name));
 		}
 
 		// Unity runs [RuntimeInitializeOnLoadMethod] methods once when the player starts (here: first use after Reset).
@@ -107,7 +103,6 @@ namespace UnityEngine
 
 		static void RunInitializers(Assembly[] assemblies)
 		{
-			var found = new List<(MethodInfo m, RuntimeInitializeLoadType when)>();
 			foreach (Assembly a in assemblies)
 			{
 				if (a == engine || a.IsDynamic || !a.GetReferencedAssemblies().Any(n => n.Name == engine.GetName().Name)) continue;
@@ -115,10 +110,8 @@ namespace UnityEngine
 				try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
 				foreach (Type t in types)
 					foreach (MethodInfo m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if (m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>() is RuntimeInitializeOnLoadMethodAttribute at) found.Add((m, at.loadType));
+						if (m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute))) Invoke(m, null, null);
 			}
-			foreach (var f in found.OrderBy(f => f.when == RuntimeInitializeLoadType.BeforeSceneLoad ? 0 : 1))
-				Invoke(f.m, null, null);
 		}
 
 		// ---- messages ----
@@ -317,7 +310,7 @@ namespace UnityEngine
 					&& !ft.IsAbstract && ft != typeof(Component) && ft != typeof(Behaviour) && ft != typeof(MonoBehaviour))
 				{
 					GameObject p = Placeholder(host, f.Name);
-					f.SetValue(target, typeof(Transform).IsAssignableFrom(ft) ? p.transform : p.AddComponent(ft));
+					f.SetValue(target, typeof(Transform).IsAssignableFrom(ft) ? p.transform : AddComponent(p, ft, true));
 				}
 				else if (IsPlainSerializable(ft) && depth < 7)
 				{
@@ -336,7 +329,7 @@ namespace UnityEngine
 		}
 
 		// ---- Instantiate ----
-		internal static Object Clone(Object original, Transform parent, bool worldPositionStays)
+		internal static Object Clone(Object original)
 		{
 			if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
 			EnsureInitialized();
@@ -347,7 +340,7 @@ namespace UnityEngine
 				var pairs = new List<(Component from, Component to)>();
 				GameObject Shell(GameObject s)
 				{
-					var d = new GameObject(s.name, false) { activeSelfValue = s.activeSelfValue, tag = s.tag, layer = s.layer };
+					var d = new GameObject(s.name, false) { activeSelfValue = s.activeSelfValue };
 					map[s] = d;
 					foreach (Component c in s.components)
 					{
@@ -362,9 +355,7 @@ namespace UnityEngine
 				GameObject root = Shell(src);
 				root.name = src.name + "(Clone)";
 				foreach (var p in pairs) CopyFields(p.from, p.to, map);
-				root.transform.parentTransform = parent;
-				parent?.children.Add(root.transform);
-				if (worldPositionStays) root.transform.position = src.transform.position;
+				root.transform.parentTransform = null;
 				RefreshTree(root);
 				return original is GameObject ? root : map[original];
 			}

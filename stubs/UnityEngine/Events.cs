@@ -7,16 +7,12 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
 	[Serializable]
 	public abstract class UnityEventBase
 	{
-		internal readonly List<Delegate> listeners = new List<Delegate>();
-		public void RemoveAllListeners() => listeners.Clear();
-		public int GetPersistentEventCount() => 0;
+		readonly List<Delegate> listeners = new List<Delegate>();
 		protected void Add(Delegate d) { if (d != null) listeners.Add(d); }
-		protected void Remove(Delegate d) => listeners.Remove(d);
 		protected Delegate[] Snapshot() => listeners.ToArray();
 	}
 
@@ -24,7 +20,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) => Add(call);
-		public void RemoveListener(UnityAction call) => Remove(call);
 		public void Invoke() { foreach (Delegate d in Snapshot()) ((UnityAction)d)(); }
 	}
 
@@ -32,15 +27,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) => Add(call);
-		public void RemoveListener(UnityAction<T0> call) => Remove(call);
 		public void Invoke(T0 arg0) { foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0); }
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1> call) => Add(call);
-		public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
-		public void Invoke(T0 arg0, T1 arg1) { foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1>)d)(arg0, arg1); }
 	}
 }

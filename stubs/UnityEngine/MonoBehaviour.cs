@@ -23,11 +23,6 @@ namespace UnityEngine
 			c.Step();
 			return c;
 		}
-		public Coroutine StartCoroutine(string methodName, object value = null)
-		{
-			var m = EngineHost.FindMethod(GetType(), methodName, value == null ? 0 : 1);
-			return StartCoroutine((IEnumerator)m.Invoke(this, value == null ? null : new[] { value }));
-		}
 		public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) routine.Stop(); }
 		public void StopCoroutine(IEnumerator routine)
 		{
@@ -37,7 +32,6 @@ namespace UnityEngine
 		{
 			foreach (Coroutine c in EngineHost.coroutines.ToArray()) if ((object)c.owner == this) c.Stop();
 		}
-		public static void print(object message) => Debug.Log(message);
 	}
 
 	public class YieldInstruction { }
@@ -94,7 +88,6 @@ namespace UnityEngine
 			if (waitFor is Coroutine other) return other.done;
 			if (Time.frameCount <= waitFrame) return false;
 			if (waitFor is WaitForSeconds) return Time.time >= waitUntil - 1e-5f;
-			if (waitFor is AsyncOperation op) return op.isDone;
 			return true;
 		}
 	}
@@ -117,15 +110,7 @@ namespace UnityEngine
 	}
 
 	// Loads finish at once here; a coroutine yielding one goes on the next frame.
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone { get; internal set; } = true;
-		public float progress => isDone ? 1f : 0f;
-		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
-	}
-
-	public class ResourceRequest : AsyncOperation
+	public class ResourceRequest : YieldInstruction
 	{
 		internal Object loaded;
 		public Object asset => loaded;

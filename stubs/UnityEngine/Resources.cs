@@ -14,15 +14,12 @@ namespace UnityEngine
 	public static class Resources
 	{
 		internal static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
-		static readonly string[] textExtensions = { ".txt", ".csv", ".bytes", ".json", ".xml", ".html", ".htm", ".yaml" };
+		static readonly string[] textExtensions = { ".txt", ".csv", ".bytes", ".json" };
 
-		public static Object Load(string path) => Load(path, typeof(Object));
 		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-		public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-		public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest { loaded = Load(path, type) };
+		public static ResourceRequest LoadAsync(string path) => new ResourceRequest { loaded = Load(path, typeof(Object)) };
 
-		public static Object Load(string path, Type type)
+		internal static Object Load(string path, Type type)
 		{
 			string key = type.FullName + ":" + path;
 			if (cache.TryGetValue(key, out Object hit) && hit != null) return hit;
@@ -34,7 +31,7 @@ namespace UnityEngine
 
 		static Object Read(string path, Type type)
 		{
-			if (typeof(Sprite).IsAssignableFrom(type)) return new Sprite { texture = new Texture2D(64, 64), rect = new Rect(0, 0, 64, 64) };
+			if (typeof(Sprite).IsAssignableFrom(type)) return new Sprite();
 			if (typeof(Texture).IsAssignableFrom(type)) return new Texture2D(64, 64);
 			if (typeof(AudioClip).IsAssignableFrom(type)) return AudioClip.Create(Path.GetFileName(path), 0, 1, 44100, false);
 			string file = Path.Combine(AppContext.BaseDirectory, "Resources", path.Replace('/', Path.DirectorySeparatorChar));

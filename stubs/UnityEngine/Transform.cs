@@ -12,7 +12,7 @@ namespace UnityEngine
 		internal List<Transform> children = new List<Transform>();
 		Vector3 localPos, localScl = Vector3.one, localEuler;
 
-		public Transform parent { get => parentTransform; set => SetParent(value); }
+		public Transform parent => parentTransform;
 		public Transform root { get { Transform t = this; while (t.parentTransform != null) t = t.parentTransform; return t; } }
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
@@ -35,15 +35,13 @@ namespace UnityEngine
 
 		List<Transform> Siblings => parentTransform?.children;
 		public int GetSiblingIndex() => Siblings?.IndexOf(this) ?? EngineHost.Roots().IndexOf(this);
-		public void SetSiblingIndex(int index)
+		public void SetAsFirstSibling()
 		{
 			var s = Siblings;
 			if (s == null) return;
 			s.Remove(this);
-			s.Insert(Mathf.Clamp(index, 0, s.Count), this);
+			s.Insert(0, this);
 		}
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
-		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
 		public Transform Find(string path)
 		{
@@ -71,41 +69,19 @@ namespace UnityEngine
 			get => parentTransform == null ? localEuler : parentTransform.eulerAngles + localEuler;
 			set => localEuler = parentTransform == null ? value : value - parentTransform.eulerAngles;
 		}
-		public Quaternion localRotation { get => Quaternion.Euler(localEuler); set => localEuler = value.eulerAngles; }
-		public Quaternion rotation { get => Quaternion.Euler(eulerAngles); set => eulerAngles = value.eulerAngles; }
-		public void Rotate(Vector3 eulers) => localEuler += eulers;
-		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 		public void Rotate(Vector3 axis, float angle) => localEuler += axis.normalized * angle;
-		public void Translate(Vector3 translation) => position += translation;
 	}
 
 	public sealed class RectTransform : Transform
 	{
 		public Vector2 sizeDelta = new Vector2(100, 100);
-		public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f), pivot = new Vector2(0.5f, 0.5f);
-		public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
-		public Rect rect
-		{
-			get
-			{
-				Vector2 size = sizeDelta;
-				if (parentTransform is RectTransform p)
-				{
-					Vector2 ps = p.rect.size;
-					size += new Vector2(ps.x * (anchorMax.x - anchorMin.x), ps.y * (anchorMax.y - anchorMin.y));
-				}
-				return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
-			}
-		}
-		public void GetLocalCorners(Vector3[] corners)
+		// Anchors and pivot are Unity's defaults (all at the centre): the rect is sizeDelta around the pivot.
+		public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
+		public void GetWorldCorners(Vector3[] corners)
 		{
 			Rect r = rect;
 			corners[0] = new Vector3(r.xMin, r.yMin); corners[1] = new Vector3(r.xMin, r.yMax);
 			corners[2] = new Vector3(r.xMax, r.yMax); corners[3] = new Vector3(r.xMax, r.yMin);
-		}
-		public void GetWorldCorners(Vector3[] corners)
-		{
-			GetLocalCorners(corners);
 			for (int i = 0; i < 4; i++) corners[i] = position + Vector3.Scale(lossyScale, corners[i]);
 		}
 	}

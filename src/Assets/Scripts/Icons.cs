@@ -34,8 +34,7 @@ public class Icons : ScriptableObject
 
     public Sprite GetIcon(IconTypes type)
     {
-        int index = (int)type;
-        return index < icons.Length ? icons[index] : null;
+        return icons[(int)type];
     }
 
     public IconTypes GetFlagIconType(BackendDictionaryLanguages language)

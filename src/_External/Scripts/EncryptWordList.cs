@@ -64,7 +64,7 @@ public class EncryptWordList : MonoBehaviour {
             UnityEngine.Debug.Log("Word list shuffled finished, ms taken: " + stopwatch.ElapsedMilliseconds);
     }
  
-    string filename = string.Format("Assets/" + relativeFilePath + "{0}-encrypted{1}.txt", textAsset.name.Split('-')[0], textAsset.name.Substring(textAsset.name.Split('-')[0].Length)); // WordList-NL -> WordList-encrypted-NL
+    string filename = string.Format("Assets/" + relativeFilePath + "{0}.txt", textAsset.name.Insert(textAsset.name.Split('-')[0].Length, "-encrypted")); // WordList-NL -> WordList-encrypted-NL
       
       try
       {

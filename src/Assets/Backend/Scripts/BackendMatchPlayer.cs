@@ -1,10 +1,10 @@
 using System;
 
 namespace LetrzBackend {
-	[Serializable]
 	/// <summary>
 	/// A player of a match (the "ps" entry of the match data) with the user data of that player.
 	/// </summary>
+	[Serializable]
 	public class BackendMatchPlayer : BackendUserData {
 		/// <summary>Number of the match being played.</summary>
 		public int Match;

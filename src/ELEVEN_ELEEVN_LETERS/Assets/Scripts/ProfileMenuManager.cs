@@ -1,6 +1,4 @@
-using UnityEngine;
 using UnityEngine.UI;
-using I2.Loc;
 using LetrzBackend;
 
 public class ProfileMenuManager : HamburgerPanel
@@ -40,14 +38,7 @@ public class ProfileMenuManager : HamburgerPanel
         {
             PopupManager.instance.DestroyLoadingPopup();
             ClosePanel();
-        }, (err) =>
-        {
-            PopupManager.instance.DestroyLoadingPopup();
-
-            string title, message;
-            err.GetLocalizedMessage("ProfileMenu/Save/Errors/", out title, out message);
-            PopupManager.instance.CreateStandardPopup(title, message, PopupManager.PopupStyle.horizontalButtons, LocalizationManager.GetTranslation("Buttons/Continue"));
-        });
+        }, (err) => PopupManager.instance.CreateErrorPopup(err, "ProfileMenu/Save/Errors/"));
     }
 
     public void ButtonAddEmail()

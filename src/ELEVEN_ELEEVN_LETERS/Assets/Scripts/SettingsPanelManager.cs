@@ -1,5 +1,3 @@
-using UnityEngine;
-using I2.Loc;
 using LetrzBackend;
 
 public class SettingsPanelManager : HamburgerPanel
@@ -19,14 +17,7 @@ public class SettingsPanelManager : HamburgerPanel
         {
             PopupManager.instance.DestroyLoadingPopup();
             SceneSwitchManager.instance.SceneSwitch("Login");
-        }, (err) =>
-        {
-            PopupManager.instance.DestroyLoadingPopup();
-
-            string title, message;
-            err.GetLocalizedMessage("Hamburger/Settings/Logout/Errors/", out title, out message);
-            PopupManager.instance.CreateStandardPopup(title, message, PopupManager.PopupStyle.horizontalButtons, LocalizationManager.GetTranslation("Buttons/Continue"));
-        });
+        }, (err) => PopupManager.instance.CreateErrorPopup(err, "Hamburger/Settings/Logout/Errors/"));
     }
     #endregion
 }

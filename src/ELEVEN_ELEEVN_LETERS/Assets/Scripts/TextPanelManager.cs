@@ -1,4 +1,3 @@
-using UnityEngine;
 using UnityEngine.UI;
 using I2.Loc;
 
@@ -8,7 +7,7 @@ public class TextPanelManager : HamburgerPanel
 
     public Text content;
 
-    /// shows the page's translated header ("TextPanel/<page>/Header") and text ("TextPanel/<page>")
+    /// shows the page's translated header ("TextPanel/{page}/Header") and text ("TextPanel/{page}")
     public void OpenPanel(TextPage page)
     {
         Open("TextPanel/" + page + "/Header");

@@ -58,9 +58,9 @@ namespace LetrzBackend
     public class BackendPushNotifications : MonoBehaviour
     {
         /// <summary>
-        /// Builds the notifications sent with <see cref="SendNotification"/>.
+        /// Builds the notifications sent with <see cref="SendNotification"/>; the game sets its own when it starts.
         /// </summary>
-        public static IBackendPushNotificationBuilder NotificationBuilder = new LetrzBackendPushNotificationsBuilder();
+        public static IBackendPushNotificationBuilder NotificationBuilder;
 
         /// <summary>
         /// Registers this device's push token for the logged in player.

@@ -51,30 +51,30 @@ namespace GarraliaAudioManager
 
         public static AudioSource[] GetAudioSourcesOnTrack(string track)
         {
-            return tracks.Get(track ?? AudioTracks.Effects).voices.ConvertAll(v => v.source).ToArray();
+            return tracks.Get(track).voices.ConvertAll(v => v.source).ToArray();
         }
 
         public static float GetTrackVolume(string track)
         {
-            return tracks.Get(track ?? AudioTracks.Effects).volume;
+            return tracks.Get(track).volume;
         }
 
         // From one volume to another in time seconds (0: at once).
         public static void FadeTrackVolume(string track, float from, float to, float time)
         {
-            tracks.Fade(track ?? AudioTracks.Effects, from, to, time, 0, false);
+            tracks.Fade(track, from, to, time, 0, false);
         }
 
         // Silences the track, then after delay seconds raises it to full volume in time seconds.
         public static void FadeInTrack(string track, float time, float delay)
         {
-            tracks.Fade(track ?? AudioTracks.Effects, 0, 1, time, delay, false);
+            tracks.Fade(track, 0, 1, time, delay, false);
         }
 
         // After delay seconds lowers the track to silence in time seconds and stops it.
         public static void FadeOutTrack(string track, float time, float delay)
         {
-            tracks.Fade(track ?? AudioTracks.Effects, GetTrackVolume(track), 0, time, delay, true);
+            tracks.Fade(track, GetTrackVolume(track), 0, time, delay, true);
         }
     }
 

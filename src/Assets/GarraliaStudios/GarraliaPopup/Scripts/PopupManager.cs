@@ -107,6 +107,14 @@ public class PopupManager : MonoBehaviour
         loadingPopup = null;
     }
 
+    // ends the loading popup and shows the error's message from the terms under locPrefix
+    public void CreateErrorPopup(BackendError error, string locPrefix)
+    {
+        DestroyLoadingPopup();
+        error.GetLocalizedMessage(locPrefix, out string errorTitle, out string errorMessage);
+        CreateStandardPopup(errorTitle, errorMessage, PopupStyle.horizontalButtons, "Buttons/Continue");
+    }
+
     // lists the store's items; choosing one buys it
     public void CreateStorePopup(string backLabel, Action onBack = null)
     {
@@ -166,12 +174,7 @@ public class PopupManager : MonoBehaviour
     {
         CreateLoadingPopup();
 
-        Backend.ErrorDelegate onError = delegate (BackendError err)
-        {
-            DestroyLoadingPopup();
-            err.GetLocalizedMessage("Store/Purchase/Errors/", out string errorTitle, out string errorMessage);
-            CreateStandardPopup(errorTitle, errorMessage, PopupStyle.horizontalButtons, "Buttons/Continue");
-        };
+        Backend.ErrorDelegate onError = err => CreateErrorPopup(err, "Store/Purchase/Errors/");
 
         // the billing service answers; a paid purchase is validated and credited by the backend
         StoreController.InitiatePurchase(item.ID, delegate (Product product)

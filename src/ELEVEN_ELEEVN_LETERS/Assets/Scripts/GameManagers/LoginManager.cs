@@ -57,11 +57,7 @@ public class LoginManager : MonoBehaviour
 
     private void HandleLoginError(BackendError error)
     {
-        PopupManager.instance.DestroyLoadingPopup();
-
-        string title, message;
-        error.GetLocalizedMessage("Login/Login/Errors/", out title, out message);
-        PopupManager.instance.CreateStandardPopup(title, message, PopupManager.PopupStyle.horizontalButtons, LocalizationManager.GetTranslation("Buttons/Continue"));
+        PopupManager.instance.CreateErrorPopup(error, "Login/Login/Errors/");
     }
 
     private void ToMainMenu()

@@ -6,8 +6,6 @@ namespace LetrzBackend {
 	public delegate void ManagedIntDelegate(int value);
 
 	public class ManagedInt : IDisposable {
-		public ManagedInt() { }
-
 		public event ManagedIntDelegate OnUpdated;
 
 		private int value;
