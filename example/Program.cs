@@ -12,6 +12,8 @@ public static class Program
         EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 20000);
         EngineHost.RunFrames(150);
         Console.WriteLine("Scene: " + SceneManager.GetActiveScene().name);
+        foreach (AudioSource music in GarraliaAudioManager.AudioManager.GetAudioSourcesOnTrack("BGM"))
+            Console.WriteLine("Music: " + music.clip.name + (music.isPlaying ? " playing" : ""));
         MainMenuListItem[] matches = UnityEngine.Object.FindObjectsOfType<MainMenuListItem>();
         Console.WriteLine("Matches: " + matches.Length);
         foreach (MainMenuListItem match in matches)

@@ -57,7 +57,7 @@ public static partial class Scenes
 		gameManager.RoundLength = 60;
 		gameManager.finalSecondsLength = 10;
 		gameManager.outroClip = AudioClip.Create("Outro", 44100 * 12, 2, 44100, false);
-		gameManager.mainThemeClip = AudioClip.Create("MainTheme", 44100 * 90, 2, 44100, false);
+		gameManager.mainThemeClip = MainTheme;
 		gameManager.checkButton.onClick.AddListener(gameManager.ButtonSubmitWord);
 		animation.gameManager = gameManager;
 		skipTime.manager = gameManager;
@@ -91,6 +91,7 @@ public static partial class Scenes
 		keyboardManager.originalLetter = Child(prefabs, "Key").AddComponent<KeyboardLetterVisuals>();
 		((RectTransform)keyboardManager.originalLetter.transform).sizeDelta = new Vector2(80, 80);
 		keyboardManager.originalLetter.outline.SetActive(false);
+		keyboardManager.originalLetter.button.onClick.AddPersistentListener(keyboardManager.originalLetter.ButtonClick);
 		keyboardManager.backspace = Child(keyboardManager.rows[2].gameObject, "Backspace", 400).AddComponent<KeyboardLetterVisuals>();
 		keyboardManager.backspace.outline.SetActive(false);
 		keyboardManager.backspace.button.onClick.AddListener(keyboardManager.backspace.ButtonClick);

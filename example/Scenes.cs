@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 // The game's scenes are not in this repository: this is Unity's part of loading one. Each scene's objects are
@@ -60,10 +61,14 @@ public static partial class Scenes
         visuals.tweenSpeed = 0.5f;
         splash.AddComponent<SplashScreenManager>();
         splash.AddComponent<SplashStartDictionary>();
+        splash.AddComponent<PlayIntroAudio>().introClip = AudioClip.Create("Intro", 44100 * 6, 2, 44100, false);
     }
 
+    // The main theme: the menu scenes' music, which GameManager plays again when a round ends.
+    public static readonly AudioClip MainTheme = AudioClip.Create("MainTheme", 44100 * 90, 2, 44100, false);
+
     // The parts the scenes share: a UI child object (at a place, or switched off), a button wired to a handler, the
-    // header, a player's avatar, booster icons.
+    // menu scenes' header (with their EventSystem and music), a player's avatar, booster icons.
     static GameObject Child(GameObject parent, string name, float x = 0, float y = 0, bool active = true)
     {
         GameObject g = new GameObject(name);
@@ -84,7 +89,12 @@ public static partial class Scenes
     static void Header(GameObject scene)
     {
         GameObject header = Child(scene, "Header");
-        header.AddComponent<HeaderManager>().visuals = header.AddComponent<HeaderVisuals>();
+        HeaderVisuals visuals = header.AddComponent<HeaderManager>().visuals = header.AddComponent<HeaderVisuals>();
+        // nothing is drawn: the raycast at the back button's place hits what the host seeds, the back button
+        Child(scene, "EventSystem").AddComponent<EventSystem>().RaycastHits.Add(visuals.backButton.gameObject);
+        PlayBackgroundAudio music = scene.AddComponent<PlayBackgroundAudio>();
+        music.clip = MainTheme;
+        music.loop = music.playOnStart = true;
     }
 
     static AvatarController Avatar(GameObject parent, string name = "Avatar")
@@ -93,6 +103,7 @@ public static partial class Scenes
         AvatarVisuals av = g.AddComponent<AvatarVisuals>();
         AvatarController ac = g.AddComponent<AvatarController>();
         ac.visuals = av;
+        Child(av.pictureLoading, "Spinner");
         av.controller = ac;
         return ac;
     }

@@ -429,6 +429,16 @@ public class PopupTests
 		Assert.True(bgm.time > time && bgm.loop);
 	}
 
+	[Fact]
+	public void Audio_TheSplashPlaysTheIntro_TheMainMenuTheMainThemeOnBGM()
+	{
+		SceneManager.LoadScene("Splash");
+		EngineHost.RunFrames(2);
+		Assert.Equal("Intro", AudioManager.GetAudioSourcesOnTrack("INTRO").Single(s => s.isPlaying).clip.name);
+		Assert.True(TestHost.RunToScene("MainMenu"));
+		Assert.True(EngineHost.RunUntil(() => AudioManager.IsClipPlayingOnTrack(Scenes.MainTheme, "BGM"), 200));
+	}
+
 	// ---- rules and branches ----
 
 	[Fact]

@@ -65,8 +65,8 @@ public class RoundTests
 	static KeyboardLetterVisuals[] Keys => Object.FindObjectOfType<KeyboardManager>().GetComponentsInChildren<KeyboardLetterVisuals>();
 	static KeyboardLetterVisuals Key(string letter) => Keys.First(k => k.letterTXT.text == letter);
 
-	// the keys' buttons call ButtonClick (the prefab's persistent listener)
-	static void Type(string word) { foreach (char c in word) Key(c.ToString()).ButtonClick(); }
+	// a tap on each letter's key: its button runs the listener the key prefab carries
+	static void Type(string word) { foreach (char c in word) Key(c.ToString()).button.onClick.Invoke(); }
 
 	static PointerEventData Pointer(Vector3 at) => new PointerEventData(null) { position = at };
 

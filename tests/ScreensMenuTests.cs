@@ -326,6 +326,11 @@ public class ScreensMenuTests
 		Assert.True(EngineHost.RunUntil(() => MyAccount.FacebookId == "4001"));
 		EngineHost.RunFrames(10);
 		Assert.Equal(BackendUserAvatars.Facebook, profile.avatar.UserData.Avatar);
+		// the picture's spinner turns while it loads; with no network the load ends on the missing-picture sign
+		AvatarVisuals picture = profile.avatar.visuals;
+		Assert.True(picture.pictureMissing.activeSelf && !picture.pictureLoading.activeSelf);
+		Assert.NotEqual(Vector3.zero, picture.pictureLoading.transform.GetChild(0).localEulerAngles);
+		Assert.DoesNotContain(EngineHost.Logs, l => l.Contains("Exception"));
 		Click("ButtonFacebook");
 		Answer("Unlink Facebook", true);
 		Assert.True(EngineHost.RunUntil(() => MyAccount.FacebookId == null));
@@ -410,6 +415,8 @@ public class ScreensMenuTests
 		Row("Facebook");
 		Answer("Link Facebook", true);
 		WaitPopup<PopupScrollFacebookVisuals>("Facebook friends");
+		Click("ButtonInvite");
+		Assert.Contains(EngineHost.Logs, l => l.StartsWith("Warning: Result: ") && l.Contains("Cancelled: True"));
 		PopupScrollFacebookItemVisuals fionaRow = Object.FindObjectsOfType<PopupScrollFacebookItemVisuals>().Single();
 		Assert.Equal(("Fiona F.", true), (fionaRow.label.text, fionaRow.selectButton.interactable));
 		fionaRow.Button_Click();
@@ -428,6 +435,44 @@ public class ScreensMenuTests
 
 		FriendRow("Fiona").selectButton.onClick.Invoke();
 		Assert.Equal("Fiona", Object.FindObjectOfType<CreateMatchVisuals>().otherName.text);
+	}
+
+	[Fact]
+	public void EscapeKey_InCreateMatchGoesBackToTheMainMenu_OnTheMainMenuQuits()
+	{
+		Start("MainMenu");
+		NewMatch("Classic", "CreateMatch");
+		EngineHost.PressKey(KeyCode.Escape);
+		To("MainMenu");
+		Assert.DoesNotContain("Log: Application.Quit", EngineHost.Logs);
+		EngineHost.PressKey(KeyCode.Escape);
+		EngineHost.RunFrames(1);
+		Assert.Contains("Log: Application.Quit", EngineHost.Logs);
+	}
+
+	[Fact]
+	public void AppVersion_TooOld_SplashAndLoginStopAtTheUpdatePopup_ANewerAppGetsIn()
+	{
+		PlayFabTitle.SetTitleData("MinAppVersion", "1.2.0");
+		SceneManager.LoadScene("Splash");
+		Answer("Update needed");
+		Assert.Contains("Log: Application.Quit", EngineHost.Logs);
+		EngineHost.RunFrames(60);
+		Assert.Equal("Splash", Scene);
+
+		TestHost.Reset();
+		PlayFabTitle.SetTitleData("MinAppVersion", "1.2.0");
+		PlayerPrefs.SetInt("autoLoginEnabled", 0);
+		Start("Login");
+		Click("ButtonPlayAsGuest");
+		Answer("Update needed");
+		Assert.Contains("Log: Application.Quit", EngineHost.Logs);
+		EngineHost.RunFrames(60);
+		Assert.Equal("Login", Scene);
+
+		PlayFabTitle.SetTitleData("MinAppVersion", "1.0.0");
+		Click("ButtonPlayAsGuest");
+		To("MainMenu");
 	}
 
 	static void NewMatch(string mode, string scene)

@@ -389,4 +389,22 @@ public class ScreensRoundTests
 		ToScene("StartRound");
 		Assert.Equal("Round 1", Shown<StartRoundVisuals>().header.text);
 	}
+
+	[Fact]
+	public void Forfeit_TheOpponentGivesUp_TheMatchOpensOnTheRoundAndMatchWon()
+	{
+		StartGame();
+		PlayFabAccount olga = Opponent("Olga");
+		string id = CreateMatch(olga, BackendGameModes.ClassicMultiplayer).ID;
+		OpponentPlays(PlayFabTitle.FindAccount(Me.ID), id, 42, "[[\"HOUSE\",24],[\"HORSE\",18]]");
+		Assert.Null(PlayFabTitle.ExecuteCloudScriptAs(olga.PlayFabId, "forfeitMatch", new Dictionary<string, string> { { "groupId", id } }).Error);
+
+		Open("Olga", "EndRound");
+		var results = Shown<RoundResultsVisuals>();
+		Assert.Equal(("You won the round!", "42", "0"), (results.topHeader.text, results.myScore.text, results.otherScore.text));
+		Click(results, "ContinueButton");
+		var matchResults = Shown<MatchResultsVisuals>();
+		Assert.Equal(("You won the match!", "1", "0"), (matchResults.topHeader.text, matchResults.myScore.text, matchResults.otherScore.text));
+		Assert.DoesNotContain(EngineHost.Logs, l => l.Contains("Exception"));
+	}
 }

@@ -312,9 +312,13 @@ namespace PlayFab
 		{
 			var match = Load(me, args);
 			if (!match.Active) throw new ScriptError("MatchAlreadyInactive");
+			// the forfeiter's turn ends as an unplayed one (score 0) and the round is theirs lost; the match goes to the other
+			var mine = match.Turn(match.Me);
+			mine["s"] = 0; mine["w"] = new JsonArray(); mine["ed"] = NowMs;
+			match.Player(1 - match.Me)["rw"] = I(match.Player(1 - match.Me)["rw"]) + 1;
+			match.M["pr"] = match.M["cr"];
 			EndMatch(match, 1 - match.Me);
 			match.M["cr"] = NewRound();
-			match.M.Remove("pr");
 			match.M["a"] = false;
 			Save(match, me);
 			return Obj("match", match.M, "playerStats", Stats(me));

@@ -387,7 +387,13 @@ namespace UnityEngine
 			if (value is Object o) return map.TryGetValue(o, out Object mapped) ? mapped : o;
 			Type t = value.GetType();
 			if (t.IsValueType || value is string) return value;
-			if (value is UnityEventBase) return Activator.CreateInstance(t, true);
+			if (value is UnityEventBase e)
+			{
+				var copy = (UnityEventBase)Activator.CreateInstance(t, true);
+				foreach (Delegate d in e.persistent)
+					copy.persistent.Add(d.Target is Object target && map.TryGetValue(target, out Object mapped) ? Delegate.CreateDelegate(d.GetType(), mapped, d.Method) : d);
+				return copy;
+			}
 			if (value is Array a)
 			{
 				Array copy = Array.CreateInstance(t.GetElementType(), a.Length);

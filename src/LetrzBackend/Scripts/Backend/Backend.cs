@@ -637,7 +637,7 @@ namespace LetrzBackend
             },
             (err) =>
             {
-                if (err.ErrorCode != (int)PlayFabErrorCode.PlayerNotFound)
+                if (err.ErrorCode != (int)PlayFabErrorCode.PlayerNotFound && err.ErrorCode != (int)BackendError.CustomErrors.AppVersionCheckFailed)
                 {
                     // Allow and continue
                     if (successHandler != null)

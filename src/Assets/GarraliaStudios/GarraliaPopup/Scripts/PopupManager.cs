@@ -154,6 +154,7 @@ public class PopupManager : MonoBehaviour
             facebookPopup.facebookItemPrefab.coloredVisuals = new Graphic[0];
             facebookPopup.facebookItemPrefab.addVisuals = new GameObject[0];
             facebookPopup.facebookItemPrefab.addedVisuals = new GameObject[0];
+            CreateChild<Button>(popupObject.transform, "ButtonInvite").onClick.AddListener(facebookPopup.Button_Invite);
         }
 
         popupObject.SetActive(true);

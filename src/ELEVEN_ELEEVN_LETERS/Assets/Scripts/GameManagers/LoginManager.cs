@@ -57,6 +57,13 @@ public class LoginManager : MonoBehaviour
 
     private void HandleLoginError(BackendError error)
     {
+        if (error.ErrorCode == 2000)
+        {
+            PopupManager.instance.DestroyLoadingPopup();
+            AppVersionUtility.ShowAppVersionInvalidError();
+            return;
+        }
+
         PopupManager.instance.CreateErrorPopup(error, "Login/Login/Errors/");
     }
 
