@@ -453,22 +453,25 @@ public class ScreensMenuTests
 	[Fact]
 	public void AppVersion_TooOld_SplashAndLoginStopAtTheUpdatePopup_ANewerAppGetsIn()
 	{
+		// the update popup's button quits, and the player stays where the login was tried
+		void StopsAtTheUpdatePopup(string scene)
+		{
+			Answer("Update needed");
+			Assert.Contains("Log: Application.Quit", EngineHost.Logs);
+			EngineHost.RunFrames(60);
+			Assert.Equal(scene, Scene);
+		}
+
 		PlayFabTitle.SetTitleData("MinAppVersion", "1.2.0");
 		SceneManager.LoadScene("Splash");
-		Answer("Update needed");
-		Assert.Contains("Log: Application.Quit", EngineHost.Logs);
-		EngineHost.RunFrames(60);
-		Assert.Equal("Splash", Scene);
+		StopsAtTheUpdatePopup("Splash");
 
 		TestHost.Reset();
 		PlayFabTitle.SetTitleData("MinAppVersion", "1.2.0");
 		PlayerPrefs.SetInt("autoLoginEnabled", 0);
 		Start("Login");
 		Click("ButtonPlayAsGuest");
-		Answer("Update needed");
-		Assert.Contains("Log: Application.Quit", EngineHost.Logs);
-		EngineHost.RunFrames(60);
-		Assert.Equal("Login", Scene);
+		StopsAtTheUpdatePopup("Login");
 
 		PlayFabTitle.SetTitleData("MinAppVersion", "1.0.0");
 		Click("ButtonPlayAsGuest");
