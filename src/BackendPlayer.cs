@@ -505,7 +505,6 @@ namespace LetrzBackend
 
                 Dictionary<string, string> credentials = new Dictionary<string, string>();
                 credentials.Add("email", email);
-                credentials.Add("password", password);
 
                 Backend.Instance.SaveLoginCredentials(LoginTypes.EmailAddress, PlayFabSimpleJson.SerializeObject(credentials));
 

@@ -131,11 +131,12 @@ public class BackendTests
 		False(Me.NewlyCreated);
 		Equal(account.PlayFabId, Me.ID);
 
-		// With an email added, the saved email credentials log in; with Facebook linked, Facebook does.
+		// With an email added, its password is not kept: the guest's custom id logs in; with Facebook linked, Facebook does.
 		Null(Call((ok, err) => Me.AddUsernamePassword("guest01", "guest@letrz.test", "secret1", ok, err)));
+		DoesNotContain("secret1", PlayerPrefs.GetString("EmailAddress_autoLoginCredentials"));
 		Restart();
 		Null(Call(B.Login));
-		Equal(LoginTypes.EmailAddress, Me.LoginType);
+		Equal(LoginTypes.Anonymous, Me.LoginType);
 		Equal(account.PlayFabId, Me.ID);
 		Null(Call((ok, err) => B.Facebook.Login(r => Me.LinkFacebookAccount(r, false, ok, err), err)));
 		Restart();
@@ -228,15 +229,20 @@ public class BackendTests
 		Equal(dan.PlayFabId, friend.ID);
 		Equal("Dan", friend.DisplayName);
 		Equal(BackendFacebook.FacebookIDToPictureURL("3003"), friend.FacebookPictureURL);
+
+		// A token refresh asked for while logged out of Facebook answers that there is no token.
+		FB.LogOut();
+		Equal((int)Errors.FacebookMissingAccessToken, Call((ok, err) => B.Facebook.RefreshCurrentToken(t => ok(), err)).ErrorCode);
 	}
 
 	[Fact]
 	public void Logout_ProfileData_AppVersionCheck()
 	{
 		Application.platform = RuntimePlatform.IPhonePlayer;
+		UnityEngine.iOS.NotificationServices.deviceToken = new byte[] { 0xA1, 0x0B, 0x3C };
 		LoginGuest();
 		PlayFabAccount account = Account(Me);
-		Equal(SystemInfo.deviceUniqueIdentifier, account.PushToken);
+		Equal("A10B3C", account.PushToken);
 		Equal("en", account.Data["appLanguage"].Value);
 
 		var profile = new BackendPlayer.UpdateUserDataParameters { DisplayName = "Alice", Avatar = 3, AppLanguage = "nl" };
@@ -427,21 +433,24 @@ public class BackendTests
 		Null(Call(B.Login));
 		Equal(guest, Me.ID);
 
-		// After a log out, an account registered by email only is the one the next start logs into.
+		// After a log out, an account registered by email only is the one the next start logs into, with no password kept:
+		// the email login linked this device's custom id to it.
 		Null(Call(B.Logout));
 		Null(Call((ok, err) => B.RegisterWithEmailAddress("eve@letrz.test", "secret3", ok, err)));
 		string eve = Me.ID;
+		DoesNotContain("secret3", PlayerPrefs.GetString("EmailAddress_autoLoginCredentials"));
+		Equal(Account(Me).CustomId, PlayerPrefs.GetString("Anonymous_autoLoginCredentials"));
 		Restart();
 		Null(Call(B.Login));
 		Equal(eve, Me.ID);
 		Equal(2, PlayFabTitle.Accounts.Count);
 
-		// A saved Facebook login that no longer works falls back to the saved email login.
+		// A saved Facebook login that no longer works falls back to the device's login of that account.
 		Null(Call((ok, err) => B.Facebook.Login(r => Me.LinkFacebookAccount(r, false, ok, err), err)));
 		Account(Me).FacebookId = null;
 		Restart();
 		Null(Call(B.Login));
-		Equal(LoginTypes.EmailAddress, Me.LoginType);
+		Equal(LoginTypes.Anonymous, Me.LoginType);
 		Equal(eve, Me.ID);
 
 		// A new guest account is not made on a custom id that is taken: three tries, then an error.
@@ -484,5 +493,10 @@ public class BackendTests
 		All(match.Players, p => Equal(0, p.RoundWins));
 		True(match.CheckIfPlayerShouldSeeRoundResults(match.MyPlayer));
 		Equal(100, Me.Coins.Value);
+
+		// A match that ends with as many round wins each has no winner either.
+		var tiedMatch = new BackendMatchResults { Results = new[] { new BackendMatchPlayerResults(Me.ID, 1), new BackendMatchPlayerResults(bob.PlayFabId, 1) } };
+		False(tiedMatch.CheckIfPlayerWon(Me.ID));
+		False(tiedMatch.CheckIfPlayerWon(bob.PlayFabId));
 	}
 }

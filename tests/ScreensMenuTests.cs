@@ -124,6 +124,17 @@ public class ScreensMenuTests
 		error.buttonB.onClick.Invoke();
 		To("MainMenu");
 		Assert.Equal("device-1", MyAccount.CustomId);
+
+		// A scene's scripts wake in no set order: with the manager awake before the visuals the splash still plays and logs in.
+		TestHost.Reset();
+		Scenes.Managers();
+		GameObject splash = new GameObject("Splash");
+		splash.SetActive(false);
+		splash.AddComponent<SplashScreenManager>();
+		splash.AddComponent<SplashScreenVisuals>().carousel = new[] { new SplashScreenVisuals.Carousel { duration = 1f } };
+		splash.SetActive(true);
+		To("MainMenu");
+		Assert.True(Backend.Instance.LoggedIn);
 	}
 
 	[Fact]

@@ -68,7 +68,6 @@ namespace UnityEngine
 	}
 
 	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
-	public static class SystemInfo { public static string deviceUniqueIdentifier => "stand-in-device"; }
 
 	public static class Screen
 	{
@@ -110,5 +109,19 @@ namespace UnityEngine
 	public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute
 	{
 		public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { }
+	}
+}
+
+namespace UnityEngine.iOS
+{
+	// Stand-in for iOS remote notifications (a device service): the host hands the token APNs would give, or an error.
+	public enum NotificationType { Badge = 1, Sound = 2, Alert = 4 }
+
+	public static class NotificationServices
+	{
+		public static byte[] deviceToken { get; set; }
+		public static string registrationError { get; set; }
+		public static void RegisterForNotifications(NotificationType notificationTypes, bool registerForRemote) => Debug.Log("NotificationServices.RegisterForNotifications: " + notificationTypes);
+		internal static void Reset() { deviceToken = null; registrationError = null; }
 	}
 }

@@ -41,7 +41,7 @@ namespace UnityEngine
 			assets.Clear(); coroutines.Clear(); pendingDestroys.Clear();
 			Resources.cache.Clear(); AudioSource.playing.Clear();
 			PlayerPrefs.DeleteAll(); Time.Reset(); Input.Reset(); GUIHost.Reset(); SceneManager.Reset();
-			Random.InitState(0); Application.Reset(); Screen.Reset();
+			Random.InitState(0); Application.Reset(); Screen.Reset(); iOS.NotificationServices.Reset();
 			FrameStep = 1f / 30f;
 			Logs.Clear();
 			initialized = false;

@@ -288,7 +288,10 @@ public class EndRoundManager : MonoBehaviour
         PopupManager.instance.DestroyLoadingPopup();
 
         var currentManager = GetCurrentGameModeManager();
-        currentManager.gameObject.SetActive(true);
+        if (currentManager != null)
+            currentManager.gameObject.SetActive(true);
+        else
+            ToMainMenu();
     }
 
     private void HandleSingleplayerEndGameError(BackendError error)

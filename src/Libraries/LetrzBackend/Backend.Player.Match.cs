@@ -70,12 +70,12 @@ namespace LetrzBackend
 				var result = new SubmitTurnResult();
 
 				result.RoundOver = false;
-				if ( functionResult.ContainsKey( "roundOver" ) )
+				if ( functionResult != null && functionResult.ContainsKey( "roundOver" ) )
 				{
 					result.RoundOver = (bool)functionResult["roundOver"];
 				}
 				result.MatchOver = false;
-				if ( functionResult.ContainsKey( "matchOver" ) )
+				if ( functionResult != null && functionResult.ContainsKey( "matchOver" ) )
 				{
 					result.MatchOver = (bool)functionResult["matchOver"];
 				}
@@ -159,7 +159,7 @@ namespace LetrzBackend
 			if ( matchDataDict.ContainsKey( "ps" ) )
 			{
 				var playersDict = (JsonObject)matchDataDict["ps"];
-				if ( Players == null || Players.Length == 0 )
+				if ( Players == null || Players.Length != playersDict.Count )
 				{
 					Players = new BackendMatchPlayer[playersDict.Count];
 				}
@@ -326,7 +326,9 @@ namespace LetrzBackend
 					}
 					catch ( Exception e )
 					{
-						if (errorHandler != null) errorHandler(new BackendError(BackendError.CustomErrors.MatchNotSupported.ToString(), "Match not supported"));
+						IsLoaded = false;
+						LoadingError = new BackendError(BackendError.CustomErrors.MatchNotSupported.ToString(), "Match not supported");
+						if (errorHandler != null) errorHandler(LoadingError);
 						return;
 					}
 					LastUpdated = result.Data["match"].LastUpdated;

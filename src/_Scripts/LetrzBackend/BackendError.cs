@@ -127,7 +127,10 @@ namespace LetrzBackend
         {
             PlayFabScriptExecutionError = scriptError;
             ErrorCodeString = scriptError.Error;
-            ErrorCode = (int)Enum.Parse(typeof(PlayFabErrorCode), ErrorCodeString);
+            ErrorCode = (int)CustomErrors.UnknownCustomError;
+            PlayFabErrorCode playFabErrorCode;
+            if (Enum.TryParse(ErrorCodeString, out playFabErrorCode))
+                ErrorCode = (int)playFabErrorCode;
             ErrorMessage = scriptError.Message;
         }
 

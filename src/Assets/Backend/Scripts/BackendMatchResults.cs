@@ -12,28 +12,35 @@ namespace LetrzBackend {
 
 		/// <summary>
 		/// Gets the results of the player with the highest round wins.
+		/// If the match is tied, then it returns <b>null</b>.
 		/// </summary>
 		public BackendMatchPlayerResults GetBestResults() {
-			var highest = 0;
+			var highest = -1;
 			var highestIndex = 0;
+			var tie = false;
 
 			for(var i = 0; i < Results.Length; i++) {
 				var p = Results[i];
-				if(p.Wins >= highest) {
+				if(p.Wins > highest) {
 					highest = p.Wins;
 					highestIndex = i;
+					tie = false;
+				} else if(p.Wins == highest) {
+					tie = true;
 				}
 			}
 			
-			return Results[highestIndex];
+			return tie ? null : Results[highestIndex];
 		}
 
 		/// <summary>
 		/// Check if the player ended up with the higher round win count at the end of a match.
 		/// </summary>
 		/// <param name="playerId">playerId to check</param>
+		/// <returns>returns false if the match is a tie</returns>
 		public bool CheckIfPlayerWon(string playerId) {
-			return GetBestResults().PlayerID == playerId;
+			var best = GetBestResults();
+			return best != null && best.PlayerID == playerId;
 		}
 
 		/// <summary>

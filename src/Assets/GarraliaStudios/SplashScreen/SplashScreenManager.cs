@@ -23,8 +23,6 @@ public class SplashScreenManager : MonoBehaviour
         PlayerPrefs.SetInt("GAMERUNS", PlayerPrefs.GetInt("GAMERUNS", 0) + 1);
         SplashScreenVisuals.onFinished += OnFinished;
 
-        StartCoroutine(CodeGoesHere());
-
         // Revert to the first enabled language if the current one is disabled
         string currentLanguage = I2.Loc.LocalizationManager.CurrentLanguage;
         string firstEnabledLanguage = null;
@@ -49,6 +47,12 @@ public class SplashScreenManager : MonoBehaviour
         {
             I2.Loc.LocalizationManager.CurrentLanguage = firstEnabledLanguage;
         }
+    }
+
+    // after every Awake of the scene, so that the visuals hear the status changes
+    void Start()
+    {
+        StartCoroutine(CodeGoesHere());
     }
 
     private void OnDestroy()

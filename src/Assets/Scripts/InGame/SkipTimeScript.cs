@@ -42,6 +42,12 @@ public class SkipTimeScript : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         }
     }
 
+    void Awake()
+    {
+        initialScale = clockFace.transform.localScale;
+        initialTextScale = text.transform.localScale;
+    }
+
     IEnumerator GrowAnimation()
     {
         iTween.ScaleTo(clockFace, iTween.Hash("x", initialScale.x * scaleAmt, "time", animationTime, "easetype", iTween.EaseType.easeOutElastic));
@@ -63,8 +69,6 @@ public class SkipTimeScript : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         startTime = manager.SecondsRemaining;
         skippedTime = 0f;
 
-        initialScale = clockFace.transform.localScale;
-        initialTextScale = text.transform.localScale;
         clockBG.color = Color.red;
 
         StartCoroutine(GrowAnimation());

@@ -61,7 +61,7 @@ public class StartRoundVisuals : MonoBehaviour
                 Icon = HeaderIconsTypes.Back
             });
 
-            var gameRound = (int)match.MyPlayer.Round + 1; 
+            var gameRound = (myData != null ? myData.Round : 0) + 1; 
 			this.header.text = LocalizationManager.GetTranslation("StartRound/Headers/StartTurn").Replace("{[ROUND]}", gameRound.ToString());
 			this.subHeader.text = LocalizationManager.GetTranslation("StartRound/Headers/StartTurnSub").Replace("{[ROUND]}", gameRound.ToString());
 		}

@@ -579,16 +579,17 @@ namespace LetrzBackend
                 Debug.Log("[BACKEND] email login");
             }
 
-            if (CheckLoginCredentials(BackendPlayer.LoginTypes.EmailAddress))
+            string email, password;
+
+            GetLoginCredentialsEmailAddress(out email, out password);
+
+            // credentials saved without a password log in with this device's custom id instead
+            if (!string.IsNullOrEmpty(password))
             {
                 if (Debug.isDebugBuild)
                 {
                     Debug.Log("[BACKEND] Autologgin in: " + BackendPlayer.LoginTypes.EmailAddress.ToString());
                 }
-
-                string email, password;
-
-                GetLoginCredentialsEmailAddress(out email, out password);
 
                 LoginWithEmailAddress(email, password, successHandler, errorHandler);
             }
@@ -948,11 +949,15 @@ namespace LetrzBackend
 
                 BackendPlayer player = new BackendPlayer(result, BackendPlayer.LoginTypes.EmailAddress);
 
-                    // logged in
+                    // logged in; the password is not kept: this device logs in again with its custom id
                     Dictionary<string,string> loginInfoSave = new Dictionary<string,string>();
                     loginInfoSave.Add("email", email);
-                    loginInfoSave.Add("password", password);
                     SaveLoginCredentials(player.LoginType, PlayFabSimpleJson.SerializeObject(loginInfoSave));
+                    if (result.InfoResultPayload.AccountInfo.CustomIdInfo == null)
+                    {
+                        string customId = GetCustomID(null);
+                        player.LinkCustomID(customId, false, () => SaveLoginCredentials(BackendPlayer.LoginTypes.Anonymous, customId));
+                    }
 
                     if (!player.Letrz1InventoryClaimedEmail)
                     {
@@ -1013,7 +1018,6 @@ namespace LetrzBackend
 
                 Dictionary<string, string> loginInfoSave = new Dictionary<string, string>();
                 loginInfoSave.Add("email", email);
-                loginInfoSave.Add("password", password);
                 SaveLoginCredentials(BackendPlayer.LoginTypes.EmailAddress, PlayFabSimpleJson.SerializeObject(loginInfoSave));
                 LoginWithEmailAddress(email, password, successHandler, errorHandler);
             };
@@ -1299,8 +1303,11 @@ namespace LetrzBackend
 
                     foreach (var item in result.Data)
                     {
-                        externalIDs.Add(item.GoogleId);
-                        playerIDs.Add(item.PlayFabId);
+                        if (!string.IsNullOrEmpty(item.PlayFabId))
+                        {
+                            externalIDs.Add(item.GoogleId);
+                            playerIDs.Add(item.PlayFabId);
+                        }
                     }
 
                     successHandler(externalIDs.ToArray(), playerIDs.ToArray());

@@ -1,5 +1,8 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.iOS;
 using PlayFab;
 using PlayFab.ClientModels;
 using PlayFab.Json;
@@ -63,13 +66,28 @@ namespace LetrzBackend
         public static IBackendPushNotificationBuilder NotificationBuilder;
 
         /// <summary>
-        /// Registers this device's push token for the logged in player.
+        /// Registers this device's push token for the logged in player, once the push service has handed it.
         /// </summary>
         public void RegisterPushNotifications()
         {
-            if (BackendPlayer.Instance != null)
+            if (BackendPlayer.Instance != null && Application.platform == RuntimePlatform.IPhonePlayer)
             {
-                BackendPlayer.Instance.RegisterPushNotificationToken(SystemInfo.deviceUniqueIdentifier);
+                StartCoroutine(RegisterPushNotificationToken());
+            }
+        }
+
+        // the token APNs hands this device (an Android token comes from a push plugin the game does not hold)
+        IEnumerator RegisterPushNotificationToken()
+        {
+            NotificationServices.RegisterForNotifications(NotificationType.Alert | NotificationType.Badge | NotificationType.Sound, true);
+            while (NotificationServices.deviceToken == null && string.IsNullOrEmpty(NotificationServices.registrationError))
+            {
+                yield return null;
+            }
+
+            if (NotificationServices.deviceToken != null && BackendPlayer.Instance != null)
+            {
+                BackendPlayer.Instance.RegisterPushNotificationToken(BitConverter.ToString(NotificationServices.deviceToken).Replace("-", string.Empty));
             }
         }
 

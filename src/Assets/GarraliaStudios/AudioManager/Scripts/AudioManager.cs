@@ -118,6 +118,7 @@ namespace GarraliaAudioManager
                 track.voices.Add(voice);
             }
 
+            Action stopped = voice.onFinished;
             voice.source.Stop();
             voice.source.clip = clip;
             voice.source.loop = loop;
@@ -125,6 +126,10 @@ namespace GarraliaAudioManager
             voice.onFinished = onFinished;
             voice.source.volume = volume * track.volume;
             voice.source.Play();
+
+            // the clip this one replaces has stopped
+            if (stopped != null)
+                stopped();
         }
 
         public void Fade(string name, float from, float to, float time, float delay, bool stopWhenFaded)

@@ -136,17 +136,46 @@ public class PopupManager : MonoBehaviour
         popupObject.transform.SetParent(popupParent);
         T popup = popupObject.AddComponent<T>();
 
+        popup.panel = CreateChild<RectTransform>(popupObject.transform, "Panel").gameObject;
+        popup.header = CreateChild<Text>(popup.panel.transform, "Header");
+        popup.body = CreateChild<Text>(popup.panel.transform, "Body");
+        popup.buttonA = CreateChild<Button>(popup.panel.transform, "ButtonA");
+        popup.buttonALabel = CreateChild<Text>(popup.buttonA.transform, "Label");
+        popup.buttonB = CreateChild<Button>(popup.panel.transform, "ButtonB");
+        popup.buttonBLabel = CreateChild<Text>(popup.buttonB.transform, "Label");
+
+        PopupInputVisuals inputPopup = popup as PopupInputVisuals;
+        if (inputPopup != null)
+            inputPopup.inputPlaceholder = CreateInput(popup.panel.transform, "Input", out inputPopup.input);
+
+        PopupEmailInputVisuals emailPopup = popup as PopupEmailInputVisuals;
+        if (emailPopup != null)
+        {
+            emailPopup.emailPlaceholder = CreateInput(popup.panel.transform, "EmailInput", out emailPopup.emailInput);
+            emailPopup.passwordPlaceholder = CreateInput(popup.panel.transform, "PasswordInput", out emailPopup.passwordInput);
+            emailPopup.passwordCheckPlaceholder = CreateInput(popup.panel.transform, "PasswordCheckInput", out emailPopup.passwordCheckInput);
+        }
+
         PopupScrollVisuals scrollPopup = popup as PopupScrollVisuals;
         if (scrollPopup != null)
         {
+            scrollPopup.scrollRect = CreateChild<ScrollRect>(popup.panel.transform, "Scroll");
+            scrollPopup.scrollRectLayout = scrollPopup.scrollRect.gameObject.AddComponent<LayoutElement>();
+            scrollPopup.scrollItemsContainer = CreateChild<RectTransform>(scrollPopup.scrollRect.transform, "Items");
+            scrollPopup.headerBlockDividerPrefab = CreateChild<RectTransform>(popupObject.transform, "BlockDivider").gameObject;
             scrollPopup.scrollHeaderPrefab = CreateChild<PopupScrollHeaderVisuals>(popupObject.transform, "ScrollHeader");
+            scrollPopup.scrollHeaderPrefab.label = CreateChild<Text>(scrollPopup.scrollHeaderPrefab.transform, "Label");
             scrollPopup.scrollButtonPrefab = CreateChild<PopupScrollButtonVisuals>(popupObject.transform, "ScrollButton");
+            scrollPopup.scrollButtonPrefab.label = CreateChild<Text>(scrollPopup.scrollButtonPrefab.transform, "Label");
         }
 
         PopupScrollFacebookVisuals facebookPopup = popup as PopupScrollFacebookVisuals;
         if (facebookPopup != null)
         {
             facebookPopup.facebookItemPrefab = CreateChild<PopupScrollFacebookItemVisuals>(popupObject.transform, "FacebookItem");
+            facebookPopup.facebookItemPrefab.label = CreateChild<Text>(facebookPopup.facebookItemPrefab.transform, "Label");
+            facebookPopup.facebookItemPrefab.subNameText = CreateChild<Text>(facebookPopup.facebookItemPrefab.transform, "SubName");
+            facebookPopup.facebookItemPrefab.selectButton = CreateChild<Button>(facebookPopup.facebookItemPrefab.transform, "SelectButton");
             AvatarController avatar = CreateChild<AvatarController>(facebookPopup.facebookItemPrefab.transform, "Avatar");
             avatar.visuals = avatar.gameObject.AddComponent<AvatarVisuals>();
             avatar.visuals.controller = avatar;
@@ -166,6 +195,13 @@ public class PopupManager : MonoBehaviour
         GameObject child = new GameObject(name);
         child.transform.SetParent(parent);
         return child.AddComponent<T>();
+    }
+
+    // an input field and its placeholder text
+    static Text CreateInput(Transform parent, string name, out InputField input)
+    {
+        input = CreateChild<InputField>(parent, name);
+        return CreateChild<Text>(input.transform, "Placeholder");
     }
 
     #endregion Create Popups

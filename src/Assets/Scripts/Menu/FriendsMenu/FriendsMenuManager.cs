@@ -317,7 +317,7 @@ public class FriendsMenuManager : MonoBehaviour
 							err, 
 							() =>
 							{
-								ShareInviteFriend(friendParameter, locKey);
+								ShareInviteFriend(locKey == "Email" ? friendParameter : string.Empty, locKey);
 							}, 
 							() =>
 							{

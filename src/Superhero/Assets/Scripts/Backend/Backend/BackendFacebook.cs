@@ -339,7 +339,9 @@ namespace LetrzBackend
 						}
 					});
 				}
-			}), null);
+				else if (errorHandler != null)
+					errorHandler(cachedErr);
+			}), errorHandler);
 		}
 
 		public void CheckInitialized(Action onInitialized, Backend.ErrorDelegate onInitializationFailed)
@@ -348,15 +350,17 @@ namespace LetrzBackend
 			if (IsInitializing)
 			{
 				Action onInitSuccess = null;
+				Action onInitFail = null;
 				onInitSuccess = new Action(() =>
 				{
 					OnFacebookInitialized -= onInitSuccess;
+					OnFacebookInitializationFailed -= onInitFail;
 					if (onInitialized != null)
 						onInitialized();
 				});
-				Action onInitFail = null;
 				onInitFail = new Action(() =>
 				{
+					OnFacebookInitialized -= onInitSuccess;
 					OnFacebookInitializationFailed -= onInitFail;
 					if (onInitializationFailed != null)
 						onInitializationFailed(cachedErr);
