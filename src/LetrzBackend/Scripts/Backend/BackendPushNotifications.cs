@@ -72,6 +72,8 @@ namespace LetrzBackend
         {
             if (BackendPlayer.Instance != null && Application.platform == RuntimePlatform.IPhonePlayer)
             {
+                // a wait from an earlier login would register the same token again
+                StopAllCoroutines();
                 StartCoroutine(RegisterPushNotificationToken());
             }
         }
