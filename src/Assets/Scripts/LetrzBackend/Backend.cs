@@ -1095,11 +1095,11 @@ namespace LetrzBackend
 
                 var userData = new BackendUserData(res.InfoResultPayload);
 
-                var userDataC = BackendUserData.RetrieveFromCache(id);
-                if (userDataC != null)
+                var cachedUserData = BackendUserData.RetrieveFromCache(id);
+                if (cachedUserData != null)
                 {
-                    userData.CopyTo(userDataC);
-                    userData = userDataC;
+                    userData.CopyTo(cachedUserData);
+                    userData = cachedUserData;
                 }
                 else
                 {

@@ -35,9 +35,9 @@ namespace LetrzBackend
             return I2.Loc.LocalizationManager.GetTranslation("Dictionaries/" + lang);
         }
 
-        public static bool IsSupported(this BackendDictionaryLanguages abbr)
+        public static bool IsSupported(this BackendDictionaryLanguages lang)
         {
-            return Enum.IsDefined(typeof(BackendDictionaryLanguages), abbr) && IsSupported(ToShortString(abbr));
+            return Enum.IsDefined(typeof(BackendDictionaryLanguages), lang) && IsSupported(ToShortString(lang));
         }
 
         public static bool IsSupported(string abbr)

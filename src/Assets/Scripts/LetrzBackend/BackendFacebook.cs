@@ -281,9 +281,9 @@ namespace LetrzBackend
 					{
 						var entry = (Dictionary<string, object>)dataList[i];
 						var permission = entry["permission"].ToString();
-						var status = entry["status"].ToString() == "granted";
+						var granted = entry["status"].ToString() == "granted";
 
-						if (status)
+						if (granted)
 							missingPermissions.Remove(permission);
 					}
 
@@ -383,15 +383,15 @@ namespace LetrzBackend
 
 		public void SendAppRequests(Action finishedHandler = null)
 		{
-			var playerName = "{[PLAYERNAME]}";
-			var defaultName = BackendPlayer.Instance.DisplayName;
+			var nameKey = "{[PLAYERNAME]}";
+			var playerName = BackendPlayer.Instance.DisplayName;
 
 			var participants = new List<object>()
 			{
 				"app_non_users",
 			};
 
-			var body = I2.Loc.LocalizationManager.GetTranslation("Facebook/AppRequest/Default-Body").Replace(playerName, defaultName);
+			var body = I2.Loc.LocalizationManager.GetTranslation("Facebook/AppRequest/Default-Body").Replace(nameKey, playerName);
 			var title = I2.Loc.LocalizationManager.GetTranslation("Facebook/AppRequest/Default-Title");
 			var data = I2.Loc.LocalizationManager.GetTranslation("Facebook/AppRequest/Default-Data");
 			if (Debug.isDebugBuild)
@@ -416,13 +416,13 @@ namespace LetrzBackend
 
 		public void Share(Action finishedHandler = null)
 		{
-			var playerName = "{[PLAYERNAME]}";
-			var defaultName = BackendPlayer.Instance.DisplayName ?? string.Empty;
+			var nameKey = "{[PLAYERNAME]}";
+			var playerName = BackendPlayer.Instance.DisplayName ?? string.Empty;
 
 			var link = I2.Loc.LocalizationManager.GetTranslation("Facebook/Share/Default-Link");
 			var title = I2.Loc.LocalizationManager.GetTranslation("Facebook/Share/Default-Title");
-			var description = I2.Loc.LocalizationManager.GetTranslation("Facebook/Share/Default-Description").Replace(playerName, defaultName);
-			if (string.IsNullOrEmpty(defaultName))
+			var description = I2.Loc.LocalizationManager.GetTranslation("Facebook/Share/Default-Description").Replace(nameKey, playerName);
+			if (string.IsNullOrEmpty(playerName))
 				description = I2.Loc.LocalizationManager.GetTranslation("Facebook/Share/NoDisplayName-Description");
 			var picture = I2.Loc.LocalizationManager.GetTranslation("Facebook/Share/Default-Image");
 

@@ -34,9 +34,9 @@ namespace LetrzBackend
 				Letters = new string[2];
 				for ( int i = 0, n = Letters.Length; i < n; i++ )
 				{
-					int n2 = Random.Range( 0, letters.Count );
-					Letters[i] = letters[n2].ToString();
-					letters.RemoveAt( n2 );
+					int index = Random.Range( 0, letters.Count );
+					Letters[i] = letters[index].ToString();
+					letters.RemoveAt( index );
 				}
 			}
 		}
@@ -475,7 +475,7 @@ namespace LetrzBackend
 			});
 		}
 
-		public virtual void SubmitTurn(BackendMatchRoundPlayerData score, SubmitTurnDelegate successHandler = null, Backend.ErrorDelegate errorHandler = null)
+		public virtual void SubmitTurn(BackendMatchRoundPlayerData roundData, SubmitTurnDelegate successHandler = null, Backend.ErrorDelegate errorHandler = null)
 		{
 			var request = new ExecuteCloudScriptRequest
 			{
@@ -483,16 +483,16 @@ namespace LetrzBackend
 				FunctionParameter = new Dictionary<string, string>()
 				{
 					{ "groupId", ID },
-					{ "score", score.Score.ToString() },
+					{ "score", roundData.Score.ToString() },
 				}
 			};
 
-			if ( score.PlayedWords != null && score.PlayedWords.Length > 0 )
+			if ( roundData.PlayedWords != null && roundData.PlayedWords.Length > 0 )
 			{
 				List<object[]> words = new List<object[]>();
-				for ( int i = 0, n = score.PlayedWords.Length; i < n; i++ )
+				for ( int i = 0, n = roundData.PlayedWords.Length; i < n; i++ )
 				{
-					words.Add( new object[]{ score.PlayedWords[i].Word, score.PlayedWords[i].Score} );
+					words.Add( new object[]{ roundData.PlayedWords[i].Word, roundData.PlayedWords[i].Score} );
 				}
 				((Dictionary<string, string>)request.FunctionParameter).Add( "words", PlayFabSimpleJson.SerializeObject( words ) );
 			}
@@ -541,11 +541,11 @@ namespace LetrzBackend
 
 
 					if ( successHandler != null ) successHandler( submitTurnResult );
-					HandleSubmitTurnPushNotification( score, submitTurnResult );
+					HandleSubmitTurnPushNotification( roundData, submitTurnResult );
 
 					var analytics = new Dictionary<string, object>();
 					{
-						analytics.Add("score", score.Score.ToString());
+						analytics.Add("score", roundData.Score.ToString());
 						if (submitTurnResult.RoundOver)
 						{
 							if (PreviousRound.CheckIfPlayerWon(MyPlayer))
@@ -570,7 +570,7 @@ namespace LetrzBackend
 			});
 		}
 
-		private void HandleSubmitTurnPushNotification(BackendMatchRoundPlayerData score, SubmitTurnResult submitTurnResult)
+		private void HandleSubmitTurnPushNotification(BackendMatchRoundPlayerData roundData, SubmitTurnResult submitTurnResult)
 		{
 			var pushType = BackendPushNotificationTypes.MoveSubmitted;
 
@@ -581,7 +581,7 @@ namespace LetrzBackend
 
 			BackendPushNotificationBuildData pushData = new BackendPushNotificationBuildData();
 			pushData.Match = this;
-			pushData.RoundData = score;
+			pushData.RoundData = roundData;
 			
 			var pushExtraData = new Dictionary<string, string>()
 			{

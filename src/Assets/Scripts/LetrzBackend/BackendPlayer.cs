@@ -296,11 +296,11 @@ namespace LetrzBackend
         #region UpdateFromLoginOrRegister
         public virtual void UpdateUserData(UpdateUserDataParameters parameters, Backend.BackendDelegate successHandler = null, Backend.ErrorDelegate errorHandler = null)
         {
-            System.Action<PlayFabError> onUpdateError = delegate (PlayFabError updateDisplayNameErr)
+            System.Action<PlayFabError> onUpdateError = delegate (PlayFabError error)
             {
                 if (errorHandler != null)
                 {
-                    errorHandler(new BackendError(updateDisplayNameErr));
+                    errorHandler(new BackendError(error));
                 }
             };
 
@@ -1099,9 +1099,9 @@ namespace LetrzBackend
                 }
                 else
                 {
-                    BackendError noMatchesError = new BackendError(BackendError.CustomErrors.AppVersionCheckFailed, string.Empty);
+                    BackendError appVersionError = new BackendError(BackendError.CustomErrors.AppVersionCheckFailed, string.Empty);
                     if (errorHandler != null)
-                        errorHandler(noMatchesError);
+                        errorHandler(appVersionError);
                 }
             }, errorHandler);
 
@@ -1148,11 +1148,11 @@ namespace LetrzBackend
                 {
                     if (result.Data.ContainsKey(req.Keys[i]))
                     {
-                        JsonArray matchesAwaitingForARandomMatchOBJ = (JsonArray)PlayFabSimpleJson.DeserializeObject(result.Data[req.Keys[i]]);
+                        JsonArray queuedMatches = (JsonArray)PlayFabSimpleJson.DeserializeObject(result.Data[req.Keys[i]]);
 
-                        for (int j = 0; j < matchesAwaitingForARandomMatchOBJ.Count; j++)
+                        for (int j = 0; j < queuedMatches.Count; j++)
                         {
-                            BackendQueuedMatch match = new BackendQueuedMatch(req.Keys[i], (JsonObject)matchesAwaitingForARandomMatchOBJ[j]);
+                            BackendQueuedMatch match = new BackendQueuedMatch(req.Keys[i], (JsonObject)queuedMatches[j]);
 
                             if (match.PlayerID == this.ID)
                             {
@@ -1405,9 +1405,9 @@ namespace LetrzBackend
                     }
                     else
                     {
-                        BackendError noMatchesError = new BackendError(BackendError.CustomErrors.SingleplayerGameCreateFailed, string.Empty);
+                        BackendError createGameError = new BackendError(BackendError.CustomErrors.SingleplayerGameCreateFailed, string.Empty);
                         if (errorHandler != null)
-                            errorHandler(noMatchesError);
+                            errorHandler(createGameError);
                     }
                 }
             },
@@ -1433,7 +1433,7 @@ namespace LetrzBackend
 
 
 
-        #region Brain
+        #region Coins
         public virtual void GetCurrentCoins(Backend.BackendDelegate successHandler = null, Backend.ErrorDelegate errorHandler = null)
         {
             GetUserInventoryRequest request = new GetUserInventoryRequest();

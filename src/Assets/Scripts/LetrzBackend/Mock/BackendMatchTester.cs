@@ -94,8 +94,8 @@ namespace LetrzBackend.Mock
             {
               GUILayout.Label("<b>SHOW MATCH RESULTS BEFORE NEXT MOVE</b>");
 
-              bool roundWinner = player.Matches[0].PreviousMatch.CheckIfPlayerWon(player.Matches[0].MyPlayer);
-              if (roundWinner)
+              bool matchWinner = player.Matches[0].PreviousMatch.CheckIfPlayerWon(player.Matches[0].MyPlayer);
+              if (matchWinner)
               {
                 GUILayout.Label("MATCH WINNER");
               }

@@ -18,7 +18,7 @@ namespace LetrzBackend.Mock
 		public SubmitTurnResult submitTurnResult;
 		public BackendError submitTurnError;
 
-		public override void SubmitTurn(BackendMatchRoundPlayerData score, SubmitTurnDelegate successHandler = null, ErrorDelegate errorHandler = null)
+		public override void SubmitTurn(BackendMatchRoundPlayerData roundData, SubmitTurnDelegate successHandler = null, ErrorDelegate errorHandler = null)
 		{
 			if (this.submitTurnSuccessful)
 			{

@@ -53,7 +53,7 @@ namespace LetrzBackend.Utils
     public BackendGameModes gameMode;
     public BackendMatch match = new BackendMatch();
 
-    bool logginIn;
+    bool loggingIn;
     bool retrievingMatch;
     BackendError retrieveMatchError;
 
@@ -73,7 +73,7 @@ namespace LetrzBackend.Utils
 
     void RenderLoginStatus()
     {
-      if (logginIn)
+      if (loggingIn)
       {
         GUILayout.BeginArea(new Rect(0, 0, Screen.width, Screen.height));
         GUILayout.BeginVertical("box");
@@ -197,24 +197,24 @@ namespace LetrzBackend.Utils
 
     void Login(Action onSuccess, Backend.ErrorDelegate onErr)
     {
-      if (logginIn)
+      if (loggingIn)
       {
         onErr(new BackendError("LoginInProgress", "Still logging in, try again"));
         return;
       }
       if (!Backend.Instance.LoggedIn)
       {
-        logginIn = true;
+        loggingIn = true;
 
         Backend.Instance.LoginAnonymous("matchviewer", true,
           delegate ()
           {
-            logginIn = false;
+            loggingIn = false;
             onSuccess();
           },
           delegate(BackendError err)
           {
-            logginIn = false;
+            loggingIn = false;
             onErr(err);
           });
       }
