@@ -101,7 +101,7 @@ namespace LetrzBackend
 
         public BackendError(string customError, string customErrorMessage)
         {
-            ErrorCodeString = customError.ToString();
+            ErrorCodeString = customError;
             ErrorCode = (int)CustomErrors.UnknownCustomError;
             ErrorMessage = customErrorMessage;
 

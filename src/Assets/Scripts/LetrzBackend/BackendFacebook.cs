@@ -317,7 +317,7 @@ namespace LetrzBackend
 					Facebook.Unity.FB.Mobile.RefreshCurrentAccessToken((Facebook.Unity.IAccessTokenRefreshResult refreshResult) =>
 					{
 						if (Debug.isDebugBuild)
-							Debug.Log(("Facebook Access Token Refreshed: " + refreshResult.ToString()));
+							Debug.Log("Facebook Access Token Refreshed: " + refreshResult.ToString());
 
 						if (string.IsNullOrEmpty(refreshResult.Error))
 						{

@@ -12,7 +12,7 @@ namespace LetrzBackend
 	[Serializable]
 	public class BackendMatch : IDisposable
 	{
-		private const int TurnNotCompletedErrorCode = 2017;
+		private const int TurnNotCompletedErrorCode = (int)BackendError.CustomErrors.TurnAlreadyStarted;
 
 		// Helper class for getting parameters for the StartTurn method
 		[Serializable]
@@ -134,7 +134,7 @@ namespace LetrzBackend
 
 			if ( matchDataDict.ContainsKey( "a" ) )
 			{
-				IsActive = matchDataDict["a"].ToString().ToLower() == "true" ? true : false;
+				IsActive = matchDataDict["a"].ToString().ToLower() == "true";
 			}
 			if ( matchDataDict.ContainsKey( "r" ) )
 			{
@@ -501,7 +501,7 @@ namespace LetrzBackend
 				((Dictionary<string, string>)request.FunctionParameter).Add( "words", "[]" );
 			}
 
-			PlayFab.PlayFabClientAPI.ExecuteCloudScript(request, (ExecuteCloudScriptResult res) => {
+			PlayFabClientAPI.ExecuteCloudScript(request, (ExecuteCloudScriptResult res) => {
 				if ( Debug.isDebugBuild )
 				{
 					Debug.Log( PlayFabSimpleJson.SerializeObject( res ) );

@@ -172,7 +172,7 @@ namespace LetrzBackend
         {
             get
             {
-                return (MatchesLastServerTime == null) ? null : ((DateTime?)MatchesLastServerTime.Value.AddSeconds((double)(Time.realtimeSinceStartup - realtimeSinceMatchesUpdate)));
+                return (MatchesLastServerTime == null) ? null : ((DateTime?)MatchesLastServerTime.Value.AddSeconds(Time.realtimeSinceStartup - realtimeSinceMatchesUpdate));
             }
         }
         public BackendMatch[] Matches { get; protected set; }
@@ -196,7 +196,7 @@ namespace LetrzBackend
 
             this.NewlyCreated = loginResult.NewlyCreated;
 
-            this.Coins.Value = loginResult.InfoResultPayload.UserVirtualCurrency["CN"];
+            this.Coins.Value = loginResult.InfoResultPayload.UserVirtualCurrency[Backend.CURRENCY_COINS];
 
             if (loginResult.InfoResultPayload.AccountInfo.PrivateInfo != null)
             {
@@ -564,7 +564,7 @@ namespace LetrzBackend
                 {
                     parameters.DisplayName = facebookName.Substring(0, Mathf.Min(facebookName.Length, 25));
                 }
-                parameters.Avatar = -2;
+                parameters.Avatar = (int)BackendUserAvatars.Facebook;
 
                 this.UpdateUserData(parameters, successHandler, delegate (BackendError a)
                 {
@@ -1440,7 +1440,7 @@ namespace LetrzBackend
             PlayFabClientAPI.GetUserInventory(request,
             delegate (GetUserInventoryResult result)
             {
-                this.Coins.Value = result.VirtualCurrency["CN"];
+                this.Coins.Value = result.VirtualCurrency[Backend.CURRENCY_COINS];
 
                 if (successHandler != null)
                 {

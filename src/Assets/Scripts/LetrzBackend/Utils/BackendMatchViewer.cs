@@ -129,7 +129,7 @@ namespace LetrzBackend.Utils
       string[] gameModes = Enum.GetNames(typeof(BackendGameModes));
       for (int i = 0; i < gameModes.Length; i++)
       {
-        string gameModeString = gameModes.GetValue(i).ToString();
+        string gameModeString = gameModes[i];
         if (GUILayout.Button(gameModeString))
         {
           gameMode = (BackendGameModes)Enum.Parse(typeof(BackendGameModes), gameModeString);
