@@ -147,15 +147,15 @@ namespace PlayFab
 		class Match
 		{
 			public string Id;
-			public JsonObject M;
+			public JsonObject Data;
 			public List<string> Ids;
-			public int Me;
+			public int MyIndex;
 			public DateTime Updated;
-			public JsonObject Turn(int i) => O(A(M["cr"])[i]);
-			public JsonObject Player(int i) => O(O(M["ps"])[Ids[i]]);
-			public bool TurnBased => S(M, "t") == "SL";
-			public bool Active => Convert.ToBoolean(M["a"]);
-			public bool HasTurn(int i) => TurnBased ? I(M["pt"]) == i : !Turn(i).ContainsKey("ed");
+			public JsonObject Turn(int i) => O(A(Data["cr"])[i]);
+			public JsonObject Player(int i) => O(O(Data["ps"])[Ids[i]]);
+			public bool TurnBased => S(Data, "t") == "SL";
+			public bool Active => Convert.ToBoolean(Data["a"]);
+			public bool HasTurn(int i) => TurnBased ? I(Data["pt"]) == i : !Turn(i).ContainsKey("ed");
 			public bool Expired => (PlayFabTitle.Now - Updated).TotalHours > Setting("MatchSettings", "expireHours", 72);
 		}
 
@@ -164,8 +164,8 @@ namespace PlayFab
 			Dictionary<string, SharedGroupDataRecord> group;
 			SharedGroupDataRecord record;
 			if (id == null || !PlayFabTitle.SharedGroups.TryGetValue(id, out group) || !group.TryGetValue("match", out record)) return null;
-			var match = new Match { Id = id, M = O(Parse(record.Value)), Updated = record.LastUpdated };
-			match.Ids = O(match.M["ps"]).Keys.ToList();
+			var match = new Match { Id = id, Data = O(Parse(record.Value)), Updated = record.LastUpdated };
+			match.Ids = O(match.Data["ps"]).Keys.ToList();
 			match.Ids.Sort();
 			return match;
 		}
@@ -174,13 +174,13 @@ namespace PlayFab
 		{
 			var match = Read(S(args, "groupId"));
 			if (match == null) throw new ScriptError("MatchNotFound");
-			match.Me = match.Ids.IndexOf(me.PlayFabId);
-			if (match.Me < 0) throw new ScriptError("PlayerNotPartOfMatch");
+			match.MyIndex = match.Ids.IndexOf(me.PlayFabId);
+			if (match.MyIndex < 0) throw new ScriptError("PlayerNotPartOfMatch");
 			return match;
 		}
 
 		static void Save(Match match, PlayFabAccount by)
-			=> PlayFabTitle.SharedGroups[match.Id]["match"] = new SharedGroupDataRecord { Value = match.M.ToString(), LastUpdated = PlayFabTitle.Now, LastUpdatedBy = by.PlayFabId };
+			=> PlayFabTitle.SharedGroups[match.Id]["match"] = new SharedGroupDataRecord { Value = match.Data.ToString(), LastUpdated = PlayFabTitle.Now, LastUpdatedBy = by.PlayFabId };
 
 		static JsonArray NewRound() => new JsonArray { new JsonObject(), new JsonObject() };
 
@@ -197,14 +197,14 @@ namespace PlayFab
 			var match = new Match
 			{
 				Id = groupId, Ids = ids,
-				M = Obj("a", true, "r", (int)Setting("MatchSettings", "firstToRounds", 3), "t", mode, "m", creation, "l", language,
+				Data = Obj("a", true, "r", (int)Setting("MatchSettings", "firstToRounds", 3), "t", mode, "m", creation, "l", language,
 					"pt", ids.IndexOf(me.PlayFabId), "ps", players, "cr", NewRound())
 			};
 			PlayFabTitle.SharedGroups[match.Id] = new Dictionary<string, SharedGroupDataRecord>();
 			Save(match, me);
 			ListMatch(me, match.Id, true);
 			ListMatch(other, match.Id, true);
-			return Obj("matchId", match.Id, "match", match.M);
+			return Obj("matchId", match.Id, "match", match.Data);
 		}
 
 		/// <summary>Ends player i's turn with a score; returns whether the round is over, and whether the match is.</summary>
@@ -216,7 +216,7 @@ namespace PlayFab
 			matchOver = false;
 			if (!match.Turn(1 - i).ContainsKey("ed"))
 			{
-				if (match.TurnBased) match.M["pt"] = 1 - i;
+				if (match.TurnBased) match.Data["pt"] = 1 - i;
 				return false;
 			}
 			int score0 = I(match.Turn(0)["s"]), score1 = I(match.Turn(1)["s"]);
@@ -226,11 +226,11 @@ namespace PlayFab
 				match.Player(winner)["rw"] = I(match.Player(winner)["rw"]) + 1;
 				Pay(match.Ids[winner], Setting("MatchSettings", "roundWinCoins"));
 			}
-			match.M["pr"] = match.M["cr"];
-			match.M["cr"] = NewRound();
+			match.Data["pr"] = match.Data["cr"];
+			match.Data["cr"] = NewRound();
 			for (int p = 0; p < 2 && !matchOver; p++)
 			{
-				if (I(match.Player(p)["rw"]) >= I(match.M["r"]))
+				if (I(match.Player(p)["rw"]) >= I(match.Data["r"]))
 				{
 					EndMatch(match, p);
 					matchOver = true;
@@ -243,7 +243,7 @@ namespace PlayFab
 		{
 			match.Player(winner)["mw"] = I(match.Player(winner)["mw"]) + 1;
 			Pay(match.Ids[winner], Setting("MatchSettings", "matchWinCoins"));
-			match.M["pm"] = new JsonArray { Obj("rw", I(match.Player(0)["rw"])), Obj("rw", I(match.Player(1)["rw"])) };
+			match.Data["pm"] = new JsonArray { Obj("rw", I(match.Player(0)["rw"])), Obj("rw", I(match.Player(1)["rw"])) };
 			for (int p = 0; p < 2; p++)
 			{
 				var player = match.Player(p);
@@ -256,24 +256,24 @@ namespace PlayFab
 			var match = Load(me, args);
 			if (!match.Active) throw new ScriptError("MatchIsInactive");
 			bool matchOver, roundOver;
-			var mine = match.Turn(match.Me);
+			var mine = match.Turn(match.MyIndex);
 			if (mine.ContainsKey("sd") && !mine.ContainsKey("ed"))
 			{
-				roundOver = EndTurn(match, match.Me, 0, new JsonArray(), out matchOver);
+				roundOver = EndTurn(match, match.MyIndex, 0, new JsonArray(), out matchOver);
 				Save(match, me);
-				var result = Obj("match", match.M, "coins", me.Coins, "playerStats", Stats(me), "roundOver", roundOver, "matchOver", matchOver);
+				var result = Obj("match", match.Data, "coins", me.Coins, "playerStats", Stats(me), "roundOver", roundOver, "matchOver", matchOver);
 				result["Error"] = Obj("Error", "TurnAlreadyStarted", "Message", "The turn was already started; it has ended with score 0");
 				return result;
 			}
-			if (!match.HasTurn(match.Me) && match.Expired)
+			if (!match.HasTurn(match.MyIndex) && match.Expired)
 			{
-				EndTurn(match, 1 - match.Me, 0, new JsonArray(), out matchOver);
-				if (match.TurnBased) match.M["pt"] = match.Me;
+				EndTurn(match, 1 - match.MyIndex, 0, new JsonArray(), out matchOver);
+				if (match.TurnBased) match.Data["pt"] = match.MyIndex;
 			}
-			if (!match.HasTurn(match.Me)) throw new ScriptError("NotPlayersTurn");
+			if (!match.HasTurn(match.MyIndex)) throw new ScriptError("NotPlayersTurn");
 
 			string letters = Letters(args);
-			var other = match.Turn(1 - match.Me);
+			var other = match.Turn(1 - match.MyIndex);
 			if (match.TurnBased && other.ContainsKey("ed")) letters = S(other, "l");
 
 			var boosters = A(Parse(S(args, "boosters") ?? "[]"));
@@ -288,24 +288,24 @@ namespace PlayFab
 			if (cost > me.Coins) throw new ScriptError("CantBuyBoosters", "Not enough coins for the boosters");
 			me.Coins -= cost;
 
-			mine = match.Turn(match.Me);
+			mine = match.Turn(match.MyIndex);
 			mine["l"] = letters; mine["sd"] = NowMs; mine["b"] = boosters;
 			Save(match, me);
-			return Obj("match", match.M, "coins", me.Coins, "playerStats", Stats(me));
+			return Obj("match", match.Data, "coins", me.Coins, "playerStats", Stats(me));
 		}
 
 		static JsonObject SubmitTurn(PlayFabAccount me, JsonObject args)
 		{
 			var match = Load(me, args);
 			if (!match.Active) throw new ScriptError("MatchIsInactive");
-			var mine = match.Turn(match.Me);
+			var mine = match.Turn(match.MyIndex);
 			if (!mine.ContainsKey("sd")) throw new ScriptError("TurnNotStarted");
 			if (mine.ContainsKey("ed")) throw new ScriptError("TurnAlreadySubmit");
 			int score = int.Parse(S(args, "score") ?? "0");
-			bool matchOver, roundOver = EndTurn(match, match.Me, score, A(Parse(S(args, "words") ?? "[]")), out matchOver);
+			bool matchOver, roundOver = EndTurn(match, match.MyIndex, score, A(Parse(S(args, "words") ?? "[]")), out matchOver);
 			AddExperience(me, score);
 			Save(match, me);
-			return Obj("coins", me.Coins, "playerStats", Stats(me), "match", match.M, "roundOver", roundOver, "matchOver", matchOver);
+			return Obj("coins", me.Coins, "playerStats", Stats(me), "match", match.Data, "roundOver", roundOver, "matchOver", matchOver);
 		}
 
 		static JsonObject ForfeitMatch(PlayFabAccount me, JsonObject args)
@@ -313,15 +313,15 @@ namespace PlayFab
 			var match = Load(me, args);
 			if (!match.Active) throw new ScriptError("MatchAlreadyInactive");
 			// the forfeiter's turn ends as an unplayed one (score 0) and the round is theirs lost; the match goes to the other
-			var mine = match.Turn(match.Me);
+			var mine = match.Turn(match.MyIndex);
 			mine["s"] = 0; mine["w"] = new JsonArray(); mine["ed"] = NowMs;
-			match.Player(1 - match.Me)["rw"] = I(match.Player(1 - match.Me)["rw"]) + 1;
-			match.M["pr"] = match.M["cr"];
-			EndMatch(match, 1 - match.Me);
-			match.M["cr"] = NewRound();
-			match.M["a"] = false;
+			match.Player(1 - match.MyIndex)["rw"] = I(match.Player(1 - match.MyIndex)["rw"]) + 1;
+			match.Data["pr"] = match.Data["cr"];
+			EndMatch(match, 1 - match.MyIndex);
+			match.Data["cr"] = NewRound();
+			match.Data["a"] = false;
 			Save(match, me);
-			return Obj("match", match.M, "playerStats", Stats(me));
+			return Obj("match", match.Data, "playerStats", Stats(me));
 		}
 
 		static JsonObject DeleteMatch(PlayFabAccount me, JsonObject args)
@@ -330,7 +330,7 @@ namespace PlayFab
 			ListMatch(me, match.Id, false);
 			if (match.Active)
 			{
-				match.M["a"] = false;
+				match.Data["a"] = false;
 				Save(match, me);
 			}
 			if (!match.Ids.Select(PlayFabTitle.FindAccount).Any(p => p != null && MatchList(p).Contains(match.Id)))
@@ -342,10 +342,10 @@ namespace PlayFab
 		{
 			var match = Load(me, args);
 			if (match.Active) throw new ScriptError("MatchNotInactive");
-			match.M["a"] = true;
+			match.Data["a"] = true;
 			foreach (var p in match.Ids.Select(PlayFabTitle.FindAccount).Where(p => p != null)) ListMatch(p, match.Id, true);
 			Save(match, me);
-			return Obj("match", match.M, "playerStats", Stats(me));
+			return Obj("match", match.Data, "playerStats", Stats(me));
 		}
 
 		static JsonObject CreateRandomMatch(PlayFabAccount me, JsonObject args)
@@ -368,7 +368,7 @@ namespace PlayFab
 			if (other == me) throw new PlayFabException(PlayFabErrorCode.InvalidParams, "A player cannot play against themselves");
 			string language = Language(args, "matchLanguageId"), mode = GameMode(args, "gameModeId", true);
 			foreach (var match in MatchList(me).Select(Read).Where(m => m != null))
-				if (match.Active && match.Ids.Contains(other.PlayFabId) && S(match.M, "t") == mode && S(match.M, "l") == language)
+				if (match.Active && match.Ids.Contains(other.PlayFabId) && S(match.Data, "t") == mode && S(match.Data, "l") == language)
 					throw new ScriptError("MatchAlreadyPresent");
 			return NewMatch(me, other, mode, language, S(args, "matchCreationId") ?? "?");
 		}

@@ -21,7 +21,6 @@ namespace PlayFab
 	public enum PlayFabErrorCode
 	{
 		Success = 0,
-		UnknownError = 500,
 		InvalidParams = 1000,
 		AccountNotFound = 1001,
 		AccountBanned = 1002,
