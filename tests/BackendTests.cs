@@ -14,7 +14,7 @@ using Lang = LetrzBackend.BackendDictionaryLanguages;
 using Mode = LetrzBackend.BackendGameModes;
 using LoginTypes = LetrzBackend.BackendPlayer.LoginTypes;
 
-// Issue 3: the LetrzBackend layer on the PlayFab and Facebook stand-ins, driven as the game drives it.
+// The LetrzBackend layer on the PlayFab and Facebook stand-ins, driven as the game drives it.
 public class BackendTests
 {
 	public BackendTests() { TestHost.Reset(); }
