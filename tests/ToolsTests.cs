@@ -41,24 +41,24 @@ public class ToolsTests
 		InTempDir(dir =>
 		{
 			EncryptWordList tool = new GameObject("Encrypt").AddComponent<EncryptWordList>();
-			tool.RetrieveWords();
+			tool.Encrypt();
 			Assert.Contains("Error: No text asset found", EngineHost.Logs);
 			TextAsset list = new TextAsset(" aap\r\nBoom\n\nonbegrijpelijkheid\nontvangsthal\nkat \nzee");
 			list.name = "WordList-NL";
 			tool.textAsset = list;
-			tool.RetrieveWords();
+			tool.Encrypt();
 			Assert.Contains("Error: No scrambler found", EngineHost.Logs);
 
 			string file = Path.Combine(dir, "Assets", "Resources", "WordList-encrypted-NL.txt");
 			string[] expected = { "AAP", "BOOM", "ONTVANGSTHAL", "KAT", "ZEE" };
 			tool.scrambler = scrambler;
-			tool.RetrieveWords();
+			tool.Encrypt();
 			Assert.Null(tool.textAsset);
 			Assert.Equal(expected, File.ReadAllText(file).Split(scrambler.delimiter).Select(scrambler.Unscramble));
 
 			tool.textAsset = list;
 			tool.shuffleWordList = true;
-			tool.RetrieveWords();
+			tool.Encrypt();
 			string[] shuffled = File.ReadAllText(file).Split(scrambler.delimiter).Select(scrambler.Unscramble).ToArray();
 			Assert.NotEqual(expected, shuffled);
 			Assert.Equal(expected.OrderBy(w => w), shuffled.OrderBy(w => w));

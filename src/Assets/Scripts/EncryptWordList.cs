@@ -14,7 +14,7 @@ public class EncryptWordList : MonoBehaviour {
   public int maxWordLengthIncluding = 12;
 
   [ContextMenu("Encrypt now")]
-  public void RetrieveWords()
+  public void Encrypt()
   {
     if (!textAsset)
     {

@@ -47,9 +47,9 @@ public class EndRoundManager : MonoBehaviour
         gameModeManagersContainer.SetActive(false);
     }
 
-    void ResultsControllerOnContinue(ResultsController manager)
+    void ResultsControllerOnContinue(ResultsController controller)
     {
-        manager.OnContinue -= ResultsControllerOnContinue;
+        controller.OnContinue -= ResultsControllerOnContinue;
         AdvanceCurrentState();
     }
 

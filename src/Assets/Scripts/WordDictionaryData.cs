@@ -66,7 +66,7 @@ public static class WordDictionaryData
 	private static string scramblerPath = "LetrzScrambler";
 
 	private static Dictionary<string, byte> wordList = new Dictionary<string, byte>();
-	private static Thread decryptWordList = null;
+	private static Thread splitWordListThread = null;
 	private static string[] wordsForHashSet = null;
 	private static bool isProcessingWordList = false;
     private static LetrzBackend.BackendDictionaryLanguages loadedLanguage = (LetrzBackend.BackendDictionaryLanguages)(-1);
@@ -83,7 +83,7 @@ public static class WordDictionaryData
 		
         yield return null;
 		isProcessingWordList = true;
-		while(decryptWordList != null && decryptWordList.IsAlive == true)
+		while(splitWordListThread != null && splitWordListThread.IsAlive == true)
 		{
 			yield return null;
 		}
@@ -102,9 +102,9 @@ public static class WordDictionaryData
 		TextAsset textAsset = requestDictionary.asset as TextAsset;
 		string fileText = textAsset.text;
 
-		decryptWordList = new Thread(() => ThreadSplitStringIntoWords(scrambler, fileText));
-		decryptWordList.Start();
-		while(decryptWordList.IsAlive == true)
+		splitWordListThread = new Thread(() => ThreadSplitStringIntoWords(scrambler, fileText));
+		splitWordListThread.Start();
+		while(splitWordListThread.IsAlive == true)
 		{
 			yield return null;
 		}

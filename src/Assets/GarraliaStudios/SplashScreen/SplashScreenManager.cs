@@ -15,7 +15,7 @@ public class SplashScreenManager : MonoBehaviour
 
     LetrzBackend.BackendError loginErr;
 
-    bool logginIn;
+    bool loggingIn;
 
     void Awake()
     {
@@ -52,7 +52,7 @@ public class SplashScreenManager : MonoBehaviour
     // after every Awake of the scene, so that the visuals hear the status changes
     void Start()
     {
-        StartCoroutine(CodeGoesHere());
+        StartCoroutine(RunSplash());
     }
 
     private void OnDestroy()
@@ -62,7 +62,7 @@ public class SplashScreenManager : MonoBehaviour
 
     void OnFinished()
     {
-        if (logginIn)
+        if (loggingIn)
         {
             PopupManager.instance.CreateLoadingPopup();
             StartCoroutine(WaitForLogin(() =>
@@ -79,7 +79,7 @@ public class SplashScreenManager : MonoBehaviour
 
     System.Collections.IEnumerator WaitForLogin(System.Action loginFinished)
     {
-        while (logginIn)
+        while (loggingIn)
         {
             yield return null;
         }
@@ -90,7 +90,7 @@ public class SplashScreenManager : MonoBehaviour
         }
     }
 
-    IEnumerator CodeGoesHere()
+    IEnumerator RunSplash()
     {
         if (onChangeStatus != null)
             onChangeStatus(Status.Init);
@@ -145,7 +145,7 @@ public class SplashScreenManager : MonoBehaviour
                 AppVersionUtility.ShowAppVersionInvalidError();
             else
                 PopupManager.instance.CreateStandardPopup(title, body, PopupManager.PopupStyle.horizontalButtons, cancel, retry, SwitchToNextScene, () => {
-                    logginIn = true;
+                    loggingIn = true;
                     OnFinished();
                     Login();
                 });
@@ -169,13 +169,13 @@ public class SplashScreenManager : MonoBehaviour
         loginErr = null;
         if (LetrzBackend.Backend.Instance.AutoLoginEnabled)
         {
-            logginIn = true;
+            loggingIn = true;
             LetrzBackend.Backend.Instance.Login(() =>
             {
-                logginIn = false;
+                loggingIn = false;
             }, (LetrzBackend.BackendError err) =>
             {
-                logginIn = false;
+                loggingIn = false;
                 loginErr = err;
             });
         }

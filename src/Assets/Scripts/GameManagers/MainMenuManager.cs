@@ -178,13 +178,13 @@ public class MainMenuManager : MonoBehaviour
 
         bool endRoundResultsNeedViewing = match.CheckIfPlayerShouldSeeRoundResults(myPlayer) || match.CheckIfPlayerShouldSeeMatchResults(myPlayer);
 
-        bool opponetEntryWaitingToBeViewed = !match.MyTurn && match.OthersTurn;
+        bool opponentEntryWaitingToBeViewed = !match.MyTurn && match.OthersTurn;
 
         //SHOW INFO ABOUT TURNBASED
         if (match.IsTurnBased && !endRoundResultsNeedViewing)
         {
             bool playerAlreadyTurnBasedViewed = match.MyPlayerCurrentRoundData != null && match.MyPlayerCurrentRoundData.EndDateTime != null;
-            if (opponetEntryWaitingToBeViewed && !playerAlreadyTurnBasedViewed)
+            if (opponentEntryWaitingToBeViewed && !playerAlreadyTurnBasedViewed)
             {
                 string title = LocalizationManager.GetTranslation("MainMenu/TurnBasedMatch/Info/Default-Title");
                 string text = LocalizationManager.GetTranslation("MainMenu/TurnBasedMatch/Info/Default-Body");
@@ -194,7 +194,7 @@ public class MainMenuManager : MonoBehaviour
             }
         }
 
-        string sceneName = endRoundResultsNeedViewing || opponetEntryWaitingToBeViewed ? "EndRound" : "StartRound";
+        string sceneName = endRoundResultsNeedViewing || opponentEntryWaitingToBeViewed ? "EndRound" : "StartRound";
         SceneSwitchManager.instance.SceneSwitch(sceneName);
         return;
     }

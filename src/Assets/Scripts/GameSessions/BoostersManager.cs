@@ -23,7 +23,7 @@ public class BoostersManager : MonoBehaviour
 		GameManager.OnStartGame -= OnStartGame;
 	}
 
-	private void OnStartGame(string lt1, string lt2)
+	private void OnStartGame(string letter1, string letter2)
 	{
 		if (!BackendGameModesUtils.AreBoostersSupported(LetrzPersistentData.Instance.GameMode)) return;
 

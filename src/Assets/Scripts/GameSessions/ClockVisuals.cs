@@ -6,7 +6,7 @@ public class ClockVisuals : MonoBehaviour
     public Text clock;
     public Image clockBG;
 
-    Coroutine fs = null;
+    Coroutine finalSecondsRoutine = null;
 
     public void UpdateClockVisuals(float secondsRemaining)
     {
@@ -23,23 +23,23 @@ public class ClockVisuals : MonoBehaviour
 
     public void ClearClock()
     {
-        if(fs != null)
-			StopCoroutine(fs);
+        if(finalSecondsRoutine != null)
+			StopCoroutine(finalSecondsRoutine);
 		clockBG.color = Color.white;
 		clock.text = "0:00";
     }
 
 	public void StartFinalSeconds()
 	{
-		fs = StartCoroutine(FinalSeconds());
+		finalSecondsRoutine = StartCoroutine(FinalSeconds());
 	}
 
 	public void StopFinalSeconds()
 	{
-		if (fs != null)
-			StopCoroutine(fs);
+		if (finalSecondsRoutine != null)
+			StopCoroutine(finalSecondsRoutine);
 		clockBG.color = Color.white;
-		fs = null;
+		finalSecondsRoutine = null;
 	}
 
 	System.Collections.IEnumerator FinalSeconds()

@@ -154,13 +154,13 @@ public class GameManager : MonoBehaviour
 			totalScore += currentScore;
 
 			//Log the time between every word:
-			float prevTime = Time.realtimeSinceStartup;
+			float wordTime = Time.realtimeSinceStartup;
 			lastWordPause = SecondsRemaining;
-			if(prevTime - prevWordTime > longestWordPause)
+			if(wordTime - prevWordTime > longestWordPause)
 			{
-				longestWordPause = prevTime - prevWordTime;
+				longestWordPause = wordTime - prevWordTime;
 			}
-			prevWordTime = prevTime;
+			prevWordTime = wordTime;
 		}
 
 		if (OnSubmitWord != null) OnSubmitWord.Invoke(startIndex, word.Length, currentScore, totalScore, isDoubleWord);
@@ -178,7 +178,7 @@ public class GameManager : MonoBehaviour
         wordScore.Sort(comparison);
 	}
 
-	private void OnActiveBooster(LetrzBackend.BackendBoosterTypes boosterType, Boosters boosters, int bonusKeyboard, int bonusWordfield, Color hightlight)
+	private void OnActiveBooster(LetrzBackend.BackendBoosterTypes boosterType, Boosters boosters, int bonusKeyboard, int bonusWordfield, Color highlight)
 	{
 		switch (boosterType)
 		{

@@ -31,11 +31,11 @@ public class KeyboardLetterVisuals : MonoBehaviour, IPointerDownHandler, IPointe
     private KeyboardLetterVisuals dragDuplicate;
     private RectTransform dragTrans;
 
-    public void SetLetterVisuals(string l, int v, int i)
+    public void SetLetterVisuals(string letter, int value, int index)
     {
-        letter = l;
-        value = v;
-        index = i;
+        this.letter = letter;
+        this.value = value;
+        this.index = index;
 
         if(!!letterTXT)
             letterTXT.text = letter.ToUpper();

@@ -26,13 +26,13 @@ public class KeyboardManager : MonoBehaviour
         {
             for (int x = 0; x < keyboardLayout.layouts[keyboardIndex].rows[y]; x++)
             {
-                KeyboardLetterVisuals temp = Instantiate(originalLetter);
-                temp.transform.SetParent(rows[y]);
-                temp.transform.localScale = Vector3.one;
-                temp.transform.localPosition = Vector3.zero;
-                temp.SetLetterVisuals(keyboardLayout.layouts[keyboardIndex].letters[i].letter, keyboardLayout.layouts[keyboardIndex].letters[i].value, i);
-                temp.onPressed += onPressed;
-                keyboardLetters.Add(temp);
+                KeyboardLetterVisuals key = Instantiate(originalLetter);
+                key.transform.SetParent(rows[y]);
+                key.transform.localScale = Vector3.one;
+                key.transform.localPosition = Vector3.zero;
+                key.SetLetterVisuals(keyboardLayout.layouts[keyboardIndex].letters[i].letter, keyboardLayout.layouts[keyboardIndex].letters[i].value, i);
+                key.onPressed += onPressed;
+                keyboardLetters.Add(key);
 
                 i++;
             }

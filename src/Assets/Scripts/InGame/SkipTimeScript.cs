@@ -81,16 +81,16 @@ public class SkipTimeScript : MonoBehaviour, IPointerDownHandler, IPointerUpHand
 
         if (skippedTime > 1)
         {
-            int resultInt = (int)skippedTime;
-            bool resultBool = skippedTime >= startTime;
+            int skippedSeconds = (int)skippedTime;
+            bool forfeited = skippedTime >= startTime;
 
             Dictionary<string, object> parameters = new Dictionary<string, object>();
-            parameters.Add("Time", resultInt);
-            parameters.Add("Forfeit", resultBool);
+            parameters.Add("Time", skippedSeconds);
+            parameters.Add("Forfeit", forfeited);
             Analytics.CustomEvent("SkippedTime", parameters);
 
             if (Debug.isDebugBuild)
-            Debug.Log("Skipped " + resultInt + " seconds." + (resultBool ? "Forfeited the game." : "Continued the game afterwards."));
+            Debug.Log("Skipped " + skippedSeconds + " seconds." + (forfeited ? "Forfeited the game." : "Continued the game afterwards."));
         }
         clockBG.color = Color.white;
         StartCoroutine(ShrinkAnimation());

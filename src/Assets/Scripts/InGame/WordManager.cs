@@ -137,45 +137,45 @@ public class WordManager : MonoBehaviour
 
     private string CreateWord()
     {
-        string a = string.Empty;
+        string word = string.Empty;
         for (int b = 0; b < letterBoard.Length; b++)
         {
             if (letterBoard[b].index == -1)
-                a += ".";
+                word += ".";
             else
-                a += keyboardLayout.layouts[currentKeyboardIndex].letters[letterBoard[b].index].letter;
+                word += keyboardLayout.layouts[currentKeyboardIndex].letters[letterBoard[b].index].letter;
         }
-        return a;
+        return word;
     }
 
     private int[] CreateValues()
     {
-        int[] a = new int[BOARDLENGTH];
+        int[] values = new int[BOARDLENGTH];
         for (int b = 0; b < letterBoard.Length; b++)
         {
             if (letterBoard[b].index == -1)
-                a[b] = 0;
+                values[b] = 0;
             else
             {
-                a[b] = keyboardLayout.layouts[currentKeyboardIndex].letters[letterBoard[b].index].value;
+                values[b] = keyboardLayout.layouts[currentKeyboardIndex].letters[letterBoard[b].index].value;
                 if (bonusKeyboard == letterBoard[b].index)
-                    a[b] = a[b] * boosters.boosters[boosters.GetBooster(LetrzBackend.BackendBoosterTypes.KeyboardBonus)].multiplier;
+                    values[b] = values[b] * boosters.boosters[boosters.GetBooster(LetrzBackend.BackendBoosterTypes.KeyboardBonus)].multiplier;
                 if (bonusWordfield == b)
-                    a[b] = a[b] * boosters.boosters[boosters.GetBooster(LetrzBackend.BackendBoosterTypes.WordfieldBonus)].multiplier;
+                    values[b] = values[b] * boosters.boosters[boosters.GetBooster(LetrzBackend.BackendBoosterTypes.WordfieldBonus)].multiplier;
             }
         }
-        return a;
+        return values;
     }
 
     private int[] CreatePositions()
     {
-        List<int> a = new List<int>();
+        List<int> positions = new List<int>();
         for (int b = 0; b < letterBoard.Length; b++)
         {
             if (letterBoard[b].original)
-                a.Add(b);
+                positions.Add(b);
         }
-        return a.ToArray();
+        return positions.ToArray();
     }
 
     private void CreateEmptyBoard()
@@ -210,26 +210,26 @@ public class WordManager : MonoBehaviour
 
     private void FillNewLetter(int index)
     {
-        int c;
+        int position;
         backspacedWord = string.Empty;
-        switch (FindLetterPosition(index, out c))
+        switch (FindLetterPosition(index, out position))
         {
             case FindLetterPositionResults.OriginalNotFound:
-                c = placeLetterPosition(index, -1);
+                position = placeLetterPosition(index, -1);
                 break;
             case FindLetterPositionResults.OriginalAlreadyFound:
-                c = placeLetterPosition(index, 1);
+                position = placeLetterPosition(index, 1);
                 break;
             case FindLetterPositionResults.OriginalFound:
                 break;
             default:
                 return;
         }
-        if (c != -1 && letterBoard[c].original)
+        if (position != -1 && letterBoard[position].original)
         {
             TrimPrecedingSpaces();
         }
-        SendPlaceLetter(c);
+        SendPlaceLetter(position);
         SendWord();
     }
 
@@ -300,13 +300,13 @@ public class WordManager : MonoBehaviour
 
     private void placeLetter(letter letter, int position, int direction)
     {
-        int availableslots = 0;
+        int availableSlots = 0;
         for (int a = 0; a < letterBoard.Length; a++)
         {
             if (letterBoard[a].index == -1)
-                availableslots++;
+                availableSlots++;
         }
-        if (availableslots == 0)
+        if (availableSlots == 0)
             return;
 
         if (position + direction >= 0 && position + direction < letterBoard.Length)
@@ -541,24 +541,24 @@ public class WordManager : MonoBehaviour
 
     private void KeyboardOnReleaseDrag(Vector2 position, int index)
     {
-        int a = -1;
+        int slot = -1;
         if (OnFindClosestLetter != null)
-            a = OnFindClosestLetter(position, snapDistance);
-        if (a == -1)
+            slot = OnFindClosestLetter(position, snapDistance);
+        if (slot == -1)
             return;
 
-        if (letterBoard[a].original == true)
+        if (letterBoard[slot].original == true)
             return;
 
-        letterBoard[a].index = index;
+        letterBoard[slot].index = index;
 
-        for (int i = 0; i < a; i++)
+        for (int i = 0; i < slot; i++)
         {
             if (letterBoard[i].original == true)
                 letterBoard[i].originalFound = true;
         }
 
-        SendPlaceLetter(a);
+        SendPlaceLetter(slot);
         SendWord();
     }
 

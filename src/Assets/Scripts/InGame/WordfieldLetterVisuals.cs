@@ -32,11 +32,11 @@ public class WordfieldLetterVisuals : MonoBehaviour,
         UpdatePlaceOverlayAlpha(0);
     }
 
-    public void SetLetterVisuals(string l, int v, int i)
+    public void SetLetterVisuals(string letter, int value, int index)
     {
-        letter = l;
-        value = v;
-        index = i;
+        this.letter = letter;
+        this.value = value;
+        this.index = index;
 
         letterTXT.text = letter.ToUpper();
         valueTXT.text = value.ToString();

@@ -34,13 +34,13 @@ public class WordfieldVisuals : MonoBehaviour
         for (int a = 0; a < letters.Length; a++)
         {
             letters[a].SetLetterVisuals(currentWord[a].ToString(), values[a], a);
-            bool b = false;
+            bool isSelected = false;
             for (int i = 0; i < selected.Length; i++)
             {
                 if (selected[i] == a)
-                    b = true;
+                    isSelected = true;
             }
-            if (b)
+            if (isSelected)
                 letters[a].SetSelectedLetter(selectedColor);
             else
                 letters[a].SetSelectedLetter(unselectedColor);
@@ -67,26 +67,26 @@ public class WordfieldVisuals : MonoBehaviour
         {
             letters[a].CancelAnimations();
         }
-        var b = Instantiate(this);
-        b.transform.SetParent(madeWords);
-        b.transform.localScale = Vector3.one;
-        b.transform.localPosition = transform.localPosition;
-        b.CleanWord(startIndex, wordLength);
+        var madeWord = Instantiate(this);
+        madeWord.transform.SetParent(madeWords);
+        madeWord.transform.localScale = Vector3.one;
+        madeWord.transform.localPosition = transform.localPosition;
+        madeWord.CleanWord(startIndex, wordLength);
         if (madeWords.childCount > 10)
         {
             Destroy(madeWords.GetChild(0).gameObject);
         }
         if (doubleWord)
         {
-            b.DoubleWord();
+            madeWord.DoubleWord();
         }
     }
 
     public void CleanWord(int startIndex, int wordLength)
     {
-        int c = letters.Length - startIndex - wordLength;
-        WordfieldLetterVisuals c_default = Instantiate(letters[0]);
-        c_default.Empty();
+        int emptyAfter = letters.Length - startIndex - wordLength;
+        WordfieldLetterVisuals emptyLetter = Instantiate(letters[0]);
+        emptyLetter.Empty();
         for (int a = 0; a < letters.Length; a++)
         {
             letters[a].Clean();
@@ -94,20 +94,20 @@ public class WordfieldVisuals : MonoBehaviour
         }
         for (int a = 0; a < startIndex; a++)
         {
-            var t = Instantiate(c_default);
+            var t = Instantiate(emptyLetter);
             t.transform.SetParent(transform);
             t.transform.localScale = Vector3.one;
             t.transform.SetAsFirstSibling();
             Destroy(t);
         }
-        for (int a = 0; a < c; a++)
+        for (int a = 0; a < emptyAfter; a++)
         {
-            var t = Instantiate(c_default);
+            var t = Instantiate(emptyLetter);
             t.transform.SetParent(transform);
             t.transform.localScale = Vector3.one;
             Destroy(t);
         }
-        Destroy(c_default.gameObject);
+        Destroy(emptyLetter.gameObject);
         DestroyImmediate(this);
     }
 
@@ -121,24 +121,24 @@ public class WordfieldVisuals : MonoBehaviour
 
     private int OnFindClosestLetter(Vector2 position, float snapDistance)
     {
-        float a, closestDistance = float.MaxValue;
-        int i, c = -1;
+        float distance, closestDistance = float.MaxValue;
+        int i, closest = -1;
         for (i = 0; i < letters.Length; i++)
         {
-            a = Vector2.Distance(position, letters[i].transform.position);
+            distance = Vector2.Distance(position, letters[i].transform.position);
 
-            if (a < closestDistance)
+            if (distance < closestDistance)
             {
-                c = i;
-                closestDistance = a;
+                closest = i;
+                closestDistance = distance;
             }
         }
         if (closestDistance > snapDistance)
             return -1;
-        return c;
+        return closest;
     }
 
-    private void OnActiveBoosters(LetrzBackend.BackendBoosterTypes boosterType, Boosters boosters, int bonusKeyboard, int bonusWordfield, Color hightlight)
+    private void OnActiveBoosters(LetrzBackend.BackendBoosterTypes boosterType, Boosters boosters, int bonusKeyboard, int bonusWordfield, Color highlight)
     {
         if (bonusWordfield == -99)
             return;
@@ -146,7 +146,7 @@ public class WordfieldVisuals : MonoBehaviour
         for (int a = 0; a < letters.Length; a++)
         {
             if (a == bonusWordfield)
-                letters[a].SetOutline(true, hightlight);
+                letters[a].SetOutline(true, highlight);
             else
                 letters[a].SetOutline(false);
         }

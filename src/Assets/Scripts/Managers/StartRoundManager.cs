@@ -220,22 +220,22 @@ public class StartRoundManager : MonoBehaviour
 
             System.Array array = System.Enum.GetValues(typeof(BackendBoosterTypes));
 
-            foreach (BackendBoosterTypes v in array)
+            foreach (BackendBoosterTypes boosterType in array)
             {
                 bool addedIt = false;
-                foreach (BackendBoosterTypes i in boosters)
+                foreach (BackendBoosterTypes usedBooster in boosters)
                 {
-                    if (v == i)
+                    if (boosterType == usedBooster)
                     {
                         addedIt = true;
-                        boosterData.Add(v.ToString(), true);
+                        boosterData.Add(boosterType.ToString(), true);
                         break;
                     }
                 }
 
                 if (!addedIt)
                 {
-                    boosterData.Add(v.ToString(), false);
+                    boosterData.Add(boosterType.ToString(), false);
                 }
             }
 

@@ -40,11 +40,11 @@ public class BoosterToggle : MonoBehaviour
     {
         state = !state;
 
-        bool b = false;
+        bool accepted = false;
         if (onBoosterToggle != null)
-            b = onBoosterToggle(state, boosters.boosters[index]);
+            accepted = onBoosterToggle(state, boosters.boosters[index]);
 
-        if (!b)
+        if (!accepted)
         {
             state = !state;
         }

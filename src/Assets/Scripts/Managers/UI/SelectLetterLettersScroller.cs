@@ -147,9 +147,9 @@ public class SelectLetterLettersScroller : MonoBehaviour
     {
         if (!string.IsNullOrEmpty(letter))
         {
-            int a = letter[0] - 'A';
-            if (a >= 0 && a < itemsContainer.childCount)
-                SnapToItem(itemsContainer.GetChild(a).gameObject, false);
+            int index = letter[0] - 'A';
+            if (index >= 0 && index < itemsContainer.childCount)
+                SnapToItem(itemsContainer.GetChild(index).gameObject, false);
         }
     }
 

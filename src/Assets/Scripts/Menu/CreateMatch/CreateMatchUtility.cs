@@ -13,14 +13,14 @@ public class CreateMatchUtility
   public static void ShowDictionaryLanguageSelection(System.Action<BackendDictionaryLanguages> onSelected, System.Action onCancelled = null)
   {
     IEnumerable<BackendDictionaryLanguages> dictLangs = EnumUtil.GetValues<BackendDictionaryLanguages>();
-    List<PopupScrollButton> dictPopups = new List<PopupScrollButton>();
+    List<PopupScrollButton> languageButtons = new List<PopupScrollButton>();
     foreach (BackendDictionaryLanguages dictLang in dictLangs)
     {
       BackendDictionaryLanguages dictLangCopy1 = dictLang;
       Icons.IconTypes iconType = Icons.Instance.GetFlagIconType(dictLang);
-      dictPopups.Add(new PopupScrollButton(dictLang.ToLocalizedString(), iconType, () => onSelected?.Invoke(dictLangCopy1)));
+      languageButtons.Add(new PopupScrollButton(dictLang.ToLocalizedString(), iconType, () => onSelected?.Invoke(dictLangCopy1)));
     }
-    PopupManager.instance.CreateScrollPopup(I2.Loc.LocalizationManager.GetTranslation("CreateMatch/LanguageSelection/Header"), null, dictPopups.ToArray(), PopupManager.PopupStyle.horizontalButtons,
+    PopupManager.instance.CreateScrollPopup(I2.Loc.LocalizationManager.GetTranslation("CreateMatch/LanguageSelection/Header"), null, languageButtons.ToArray(), PopupManager.PopupStyle.horizontalButtons,
       I2.Loc.LocalizationManager.GetTranslation("Buttons/Cancel"), null, onCancelled, null);
   }
 
@@ -99,8 +99,8 @@ public class CreateMatchUtility
 
       error.GetLocalizedMessage($"CreateMatch/CreateSingleplayerGame/Errors/", out string errorTitle, out string errorText);
 
-      string retryLoc = I2.Loc.LocalizationManager.GetTranslation("Buttons/Continue");
-      PopupManager.instance.CreateStandardPopup(errorTitle, errorText, PopupManager.PopupStyle.horizontalButtons, retryLoc, null, onFailed);
+      string continueText = I2.Loc.LocalizationManager.GetTranslation("Buttons/Continue");
+      PopupManager.instance.CreateStandardPopup(errorTitle, errorText, PopupManager.PopupStyle.horizontalButtons, continueText, null, onFailed);
     });
   }
 }

@@ -258,7 +258,7 @@ public class FriendsMenuManager : MonoBehaviour
 	/// <summary>
 	/// Adds a new friend via a passed delegate
 	/// </summary>
-	void DefaultAddFriend(string locKey, Action<string, Backend.BackendDelegate, Backend.ErrorDelegate> addFriendHandler, string inputInput = "")
+	void DefaultAddFriend(string locKey, Action<string, Backend.BackendDelegate, Backend.ErrorDelegate> addFriendHandler, string inputText = "")
 	{
 		string headerText = LocalizationManager.GetTranslation(string.Format("FriendsMenu/AddFriend/{0}-Header", locKey));
 			
@@ -343,7 +343,7 @@ public class FriendsMenuManager : MonoBehaviour
 			bodyText,
 			inputPlaceHolder,
 			inputCallback,
-			inputInput,
+			inputText,
 			PopupManager.PopupStyle.horizontalButtons,
 			cancelBtnText,
 			continueBtnText,

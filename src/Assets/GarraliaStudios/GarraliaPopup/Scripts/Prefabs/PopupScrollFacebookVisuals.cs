@@ -17,14 +17,14 @@ public class PopupScrollFacebookVisuals : PopupScrollVisuals
     {
         if (item is PopupScrollFacebookItem)
         {
-            PopupScrollFacebookItemVisuals popupHeaderVisuals = Instantiate(facebookItemPrefab);
-            popupHeaderVisuals.transform.SetParent(scrollItemsContainer);
-            popupHeaderVisuals.transform.localScale = facebookItemPrefab.transform.localScale;
-            popupHeaderVisuals.gameObject.SetActive(true);
-            popupHeaderVisuals.IsEven = !((currentButtons % 2) == 0);
-            popupHeaderVisuals.ItemData = item;
+            PopupScrollFacebookItemVisuals popupFacebookItemVisuals = Instantiate(facebookItemPrefab);
+            popupFacebookItemVisuals.transform.SetParent(scrollItemsContainer);
+            popupFacebookItemVisuals.transform.localScale = facebookItemPrefab.transform.localScale;
+            popupFacebookItemVisuals.gameObject.SetActive(true);
+            popupFacebookItemVisuals.IsEven = !((currentButtons % 2) == 0);
+            popupFacebookItemVisuals.ItemData = item;
             var tempItem = (PopupScrollButton)item;
-            popupHeaderVisuals.OnClicked += delegate
+            popupFacebookItemVisuals.OnClicked += delegate
             {
                 if (tempItem.OnSelected != null)
                     tempItem.OnSelected();

@@ -92,14 +92,14 @@ public class PopupScrollVisuals : PopupVisuals
 
     protected virtual void HandlePopupButton(PopupScrollItem item, int currentButtons)
     {
-        PopupScrollButtonVisuals popupHeaderVisuals = Instantiate(scrollButtonPrefab);
-        popupHeaderVisuals.transform.SetParent(scrollItemsContainer);
-        popupHeaderVisuals.transform.localScale = scrollButtonPrefab.transform.localScale;
-        popupHeaderVisuals.gameObject.SetActive(true);
-        popupHeaderVisuals.IsEven = !((currentButtons % 2) == 0);
-        popupHeaderVisuals.ItemData = item;
+        PopupScrollButtonVisuals popupButtonVisuals = Instantiate(scrollButtonPrefab);
+        popupButtonVisuals.transform.SetParent(scrollItemsContainer);
+        popupButtonVisuals.transform.localScale = scrollButtonPrefab.transform.localScale;
+        popupButtonVisuals.gameObject.SetActive(true);
+        popupButtonVisuals.IsEven = !((currentButtons % 2) == 0);
+        popupButtonVisuals.ItemData = item;
         var tempItem = (PopupScrollButton)item;
-        popupHeaderVisuals.OnClicked += delegate
+        popupButtonVisuals.OnClicked += delegate
         {
             if (tempItem.OnSelected != null)
                 tempItem.OnSelected();
