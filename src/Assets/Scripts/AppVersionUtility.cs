@@ -4,8 +4,6 @@ using I2.Loc;
 
 static public class AppVersionUtility
 {
-    static System.Action no = null;
-
     public static void ShowAppVersionInvalidError()
     {
         PopupManager.instance.CreateStandardPopup(
@@ -26,6 +24,6 @@ static public class AppVersionUtility
                     Application.OpenURL(url);
 
                 Application.Quit();
-    }, no);
+    }, null);
     }
 }

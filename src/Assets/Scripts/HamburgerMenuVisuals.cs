@@ -68,7 +68,7 @@ public class HamburgerMenuVisuals : MonoBehaviour
 	{
 		if (!string.IsNullOrEmpty(BackendPlayer.Instance.DisplayName))
 		{
-			myName.text = BackendPlayer.Instance.DisplayName.ToString();
+			myName.text = BackendPlayer.Instance.DisplayName;
 		}
 		else
 		{
@@ -94,7 +94,7 @@ public class HamburgerMenuVisuals : MonoBehaviour
 				var maxLevelExperience = levels_exp[playerLevel];
 				var currentExperience = (int)BackendPlayer.Instance.Stats.Experience;
 
-				myExperience.fillAmount = Mathf.Clamp01((float)currentExperience / (float)maxLevelExperience);
+				myExperience.fillAmount = Mathf.Clamp01((float)currentExperience / maxLevelExperience);
 			}
 		}
 

@@ -52,7 +52,7 @@ public class LetrzScrambler : ScriptableObject
       res = string.Empty;
         foreach (var chara in str)
         {
-            res = res + string.Empty + (char)(chara - key.offset);
+            res = res + (char)(chara - key.offset);
         }
 
         return res;
@@ -62,7 +62,6 @@ public class LetrzScrambler : ScriptableObject
   {
     int keyIndex = str.Length;
 
-    Key key = keys[keyIndex - 2];
-    return key;
+    return keys[keyIndex - 2];
   }
 }

@@ -141,7 +141,7 @@ public class SplashScreenManager : MonoBehaviour
             if (!credentialFound)
                 cancel = string.Empty;
 
-            if (loginErr.ErrorCode == 2000)
+            if (loginErr.ErrorCode == (int)LetrzBackend.BackendError.CustomErrors.AppVersionCheckFailed)
                 AppVersionUtility.ShowAppVersionInvalidError();
             else
                 PopupManager.instance.CreateStandardPopup(title, body, PopupManager.PopupStyle.horizontalButtons, cancel, retry, SwitchToNextScene, () => {

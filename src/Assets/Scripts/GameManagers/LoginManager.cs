@@ -57,7 +57,7 @@ public class LoginManager : MonoBehaviour
 
     private void HandleLoginError(BackendError error)
     {
-        if (error.ErrorCode == 2000)
+        if (error.ErrorCode == (int)BackendError.CustomErrors.AppVersionCheckFailed)
         {
             PopupManager.instance.DestroyLoadingPopup();
             AppVersionUtility.ShowAppVersionInvalidError();

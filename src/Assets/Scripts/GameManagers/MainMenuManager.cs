@@ -127,7 +127,7 @@ public class MainMenuManager : MonoBehaviour
     {
         PopupManager.instance.DestroyLoadingPopup();
 
-        if (error.ErrorCode == 2000)
+        if (error.ErrorCode == (int)BackendError.CustomErrors.AppVersionCheckFailed)
         {
             AppVersionUtility.ShowAppVersionInvalidError();
             return;

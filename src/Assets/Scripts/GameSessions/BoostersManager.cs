@@ -86,7 +86,7 @@ public class BoostersManager : MonoBehaviour
 			while(currentlySelected == newSelected)
 			{
 				//find a new index
-				newSelected = Random.Range(0, 12);
+				newSelected = Random.Range(0, WordManager.BOARDLENGTH);
 			}
 			currentlySelected = newSelected;
 			if (Debug.isDebugBuild) Debug.LogWarning("WordfieldBooster:" + currentlySelected);

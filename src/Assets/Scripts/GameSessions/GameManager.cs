@@ -171,11 +171,9 @@ public class GameManager : MonoBehaviour
 
 	private void SortWordScore()
 	{
-        System.Comparison<WordScore> comparison = delegate (WordScore a, WordScore b) {
+        wordScore.Sort(delegate (WordScore a, WordScore b) {
             return a.Score.CompareTo(b.Score);
-        };
-
-        wordScore.Sort(comparison);
+        });
 	}
 
 	private void OnActiveBooster(LetrzBackend.BackendBoosterTypes boosterType, Boosters boosters, int bonusKeyboard, int bonusWordfield, Color highlight)

@@ -37,13 +37,13 @@ public class KeyboardLetterVisuals : MonoBehaviour, IPointerDownHandler, IPointe
         this.value = value;
         this.index = index;
 
-        if(!!letterTXT)
+        if(letterTXT)
             letterTXT.text = letter.ToUpper();
 
-        if(!!valueTXT)
+        if(valueTXT)
             valueTXT.text = value.ToString();
 
-        if(!!downStateLetter && !!letterTXT)
+        if(downStateLetter && letterTXT)
             downStateLetter.text = letterTXT.text;
 
         downState.SetActive(false);
@@ -57,7 +57,7 @@ public class KeyboardLetterVisuals : MonoBehaviour, IPointerDownHandler, IPointe
 
     public void ButtonClick()
     {
-        if (!!dragTrans)
+        if (dragTrans)
             return;
 
         if(onPressed != null)

@@ -74,7 +74,7 @@ public class WordfieldParticleVisuals : MonoBehaviour
 
         yield return null;
 
-        if (length >= 12)
+        if (length >= WordManager.BOARDLENGTH)
             particleGold.SetActive(true);
         else
             particleBlue.SetActive(true);

@@ -78,7 +78,6 @@ public class SelectLetterLettersScroller : MonoBehaviour
 
         if (Mathf.Abs(scrollRect.velocity.y) <= snapVelocityThreshold)
         {
-            var snapPointPos = itemSnapPosition.position;
             float nearestDistance = float.MaxValue;
 
             Transform nearestTransform = null;

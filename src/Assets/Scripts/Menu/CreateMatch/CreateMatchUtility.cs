@@ -16,9 +16,8 @@ public class CreateMatchUtility
     List<PopupScrollButton> languageButtons = new List<PopupScrollButton>();
     foreach (BackendDictionaryLanguages dictLang in dictLangs)
     {
-      BackendDictionaryLanguages dictLangCopy1 = dictLang;
       Icons.IconTypes iconType = Icons.Instance.GetFlagIconType(dictLang);
-      languageButtons.Add(new PopupScrollButton(dictLang.ToLocalizedString(), iconType, () => onSelected?.Invoke(dictLangCopy1)));
+      languageButtons.Add(new PopupScrollButton(dictLang.ToLocalizedString(), iconType, () => onSelected?.Invoke(dictLang)));
     }
     PopupManager.instance.CreateScrollPopup(I2.Loc.LocalizationManager.GetTranslation("CreateMatch/LanguageSelection/Header"), null, languageButtons.ToArray(), PopupManager.PopupStyle.horizontalButtons,
       I2.Loc.LocalizationManager.GetTranslation("Buttons/Cancel"), null, onCancelled, null);
@@ -97,7 +96,7 @@ public class CreateMatchUtility
     {
       PopupManager.instance.DestroyLoadingPopup();
 
-      error.GetLocalizedMessage($"CreateMatch/CreateSingleplayerGame/Errors/", out string errorTitle, out string errorText);
+      error.GetLocalizedMessage("CreateMatch/CreateSingleplayerGame/Errors/", out string errorTitle, out string errorText);
 
       string continueText = I2.Loc.LocalizationManager.GetTranslation("Buttons/Continue");
       PopupManager.instance.CreateStandardPopup(errorTitle, errorText, PopupManager.PopupStyle.horizontalButtons, continueText, null, onFailed);
