@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 5: popups, header, localization, icons, share, store, scene switch and screen audio, through the game's own classes.
+// Popups, header, localization, icons, share, store, scene switch and screen audio, through the game's own classes.
 public class PopupTests
 {
 	public PopupTests() { TestHost.Reset(); }

@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 4, the word round: dictionary, keyboard, word field, scoring, boosters, clock, Blitz levels.
+// The word round: dictionary, keyboard, word field, scoring, boosters, clock, Blitz levels.
 public class RoundTests
 {
 	public RoundTests() { TestHost.Reset(); }

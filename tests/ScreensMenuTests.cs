@@ -11,7 +11,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 6 (part A): the splash, login, main menu, hamburger panels, create-match and friends screens, built as their
+// The splash, login, main menu, hamburger panels, create-match and friends screens, built as their
 // scenes hold them and used through their buttons, on the PlayFab and Facebook stand-ins.
 public class ScreensMenuTests
 {

@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 6 (part B): the StartRound and EndRound scenes, built as the scenes hold them (example/Scenes.StartRound.cs,
+// The StartRound and EndRound scenes, built as the scenes hold them (example/Scenes.StartRound.cs,
 // Scenes.EndRound.cs), driven through their buttons against the PlayFab stand-in; the opponent plays through CloudScript.
 public class ScreensRoundTests
 {

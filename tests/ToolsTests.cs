@@ -11,7 +11,7 @@ using PlayFab.Json;
 using UnityEngine;
 using Xunit;
 
-// Issue 7: the editor and debug tools, each run through its own entry point as the editor or a debug scene runs it.
+// The editor and debug tools, each run through its own entry point as the editor or a debug scene runs it.
 public class ToolsTests
 {
 	public ToolsTests() { TestHost.Reset(); }
